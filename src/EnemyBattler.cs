@@ -1031,7 +1031,7 @@ public class EnemyBattler : MonoBehaviour
         // once per frame.
         return end != (transform.position = Vector3.MoveTowards(transform.position, end, Time.deltaTime * speed));
     }
-    public bool TakeDamage(int damage, DamageType DamageType, bool ShowInLog, string HitMarkerType, string HitSFX, bool forceanimation = false, bool debuffdamage = false)
+    public bool TakeDamage(int damage, DamageType DamageType, bool ShowInLog = true, string HitMarkerType = "", string HitSFX = "", bool forceanimation = false, bool debuffdamage = false)
     {
         string s = "";
         int originaldamage = Mathf.Clamp(damage, 0, int.MaxValue);

@@ -95,7 +95,7 @@ public class SellWindowManager : MonoBehaviour
         if (SellList.Count == 0) return true;
         if (!InventoryManager.instance.IsThereRoom(SellList.Count))
         {
-            UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_clearsell"), 1f, null);
+            UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_clearsell"), 1f);
             return false;
         }
         foreach (Item item in SellList)

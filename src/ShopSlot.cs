@@ -36,12 +36,12 @@ public class ShopSlot : MonoBehaviour
       }
       else
       {
-        UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_invfull"), 1f, null);
+        UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_invfull"), 1f);
       }
     }
     else
     {
-      UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_nogold"), 1f, null);
+      UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_nogold"), 1f);
     }
   }
 

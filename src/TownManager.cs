@@ -1219,10 +1219,10 @@ public class TownManager : MonoBehaviour
         {
             if (character != null)
             {
-                character.Skill1 = DataTables.instance.GetRandomSkill(level: 1, UseBalanced:true);
-                character.Skill2 = DataTables.instance.GetRandomSkill(level: 2, UseBalanced:true);
-                character.Skill3 = DataTables.instance.GetRandomSkill(level: 2, UseBalanced: true);
-                character.Skill4 = DataTables.instance.GetRandomSkill(level: 3, UseBalanced:true);
+                character.Skill1 = DataTables.instance.GetRandomSkill(rarity: 1);
+                character.Skill2 = DataTables.instance.GetRandomSkill(rarity: 2);
+                character.Skill3 = DataTables.instance.GetRandomSkill(rarity: 2);
+                character.Skill4 = DataTables.instance.GetRandomSkill(rarity: 3);
 
                 //Check that there are no identical skills
                 if (character.Skill2 == character.Skill3)

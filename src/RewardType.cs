@@ -1,0 +1,7 @@
+public enum RewardType
+{
+    Character,
+    Equipment,
+    Item,
+    Gold
+}

@@ -1,0 +1,8 @@
+public enum SkillTargets
+{
+    Enemy,
+    Ally,
+    Friendly,
+    Self,
+    Anyone
+}

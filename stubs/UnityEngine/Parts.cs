@@ -1,0 +1,127 @@
+// Stands in for UnityEngine's built-in components: Animator, AudioSource, Renderer, SpriteRenderer,
+// CanvasGroup, Camera; and RectTransformUtility. They hold what the game sets (and record calls);
+// nothing is drawn or played.
+using System.Collections.Generic;
+using StandIn;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        // Recorded calls: triggers set (and not reset), last bools and ints.
+        public readonly List<string> triggers = new List<string>();
+        public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        public readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+
+        public void SetTrigger(string name)
+        {
+            if (!triggers.Contains(name)) triggers.Add(name);
+        }
+
+        public void ResetTrigger(string name)
+        {
+            triggers.Remove(name);
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            ints[name] = value;
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        [SerializeField] private float m_Volume = 1;
+        // Recorded state.
+        public bool isPlaying;
+        public bool isPaused;
+        public AudioClip lastOneShot;
+
+        public float volume
+        {
+            get { return m_Volume; }
+            set { m_Volume = Mathf.Clamp(value, 0f, 1f); }
+        }
+
+        public void Play()
+        {
+            isPlaying = true;
+            isPaused = false;
+        }
+
+        public void Pause()
+        {
+            isPaused = true;
+        }
+
+        public void UnPause()
+        {
+            isPaused = false;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+            isPaused = false;
+        }
+
+        public void PlayOneShot(AudioClip clip)
+        {
+            lastOneShot = clip;
+        }
+    }
+
+    public class Renderer : Component
+    {
+        public int sortingOrder;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = new Color(1, 1, 1, 1);
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1;
+        public bool blocksRaycasts = true;
+        public bool interactable = true;
+    }
+
+    public class Camera : Behaviour
+    {
+        static Camera m_Main;
+
+        // A blank camera outside the scene.
+        public static Camera main
+        {
+            get
+            {
+                if (m_Main == null) m_Main = Engine.NewAsset("Main Camera").AddComponent<Camera>();
+                return m_Main;
+            }
+        }
+
+        // Screen point = world point.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            return position;
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = (Vector2)((Vector3)screenPoint - rect.position);
+            return true;
+        }
+    }
+}
