@@ -33,6 +33,10 @@
 //   PressKey(KeyCode)          Input.GetKeyDown(key) is true during the next Tick only.
 //   PressMouse(int)            Input.GetMouseButtonDown(button) likewise. Input.mousePosition is settable.
 //   bool QuitRequested         set by Application.Quit().
+//   Components()               every live component, scene and assets, creation order (the host's
+//                              builder wrapper uses it to find what a build made).
+//   Reset()                    drops every object at once (assets included, no lifecycle calls), the
+//                              scene registry, a pending load, keys, coroutines, time and QuitRequested.
 //   Report(Exception)          prints an exception as Unity's console does: "Type: message" and the
 //                              first stack line. Script methods, coroutine steps and UnityEvent.Invoke
 //                              listeners that throw are reported this way and the loop goes on.
@@ -213,6 +217,35 @@ namespace StandIn
                 suspended = false;
             }
             foreach (GameObject g in objects.ToArray()) WakeObject(g);
+        }
+
+        public static List<Component> Components()
+        {
+            return new List<Component>(components);
+        }
+
+        public static void Reset()
+        {
+            foreach (GameObject g in objects)
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
+            objects.Clear();
+            components.Clear();
+            coroutines.Clear();
+            pendingDestroy.Clear();
+            keysDown.Clear();
+            keysNext.Clear();
+            mouseDown.Clear();
+            mouseNext.Clear();
+            scenes.Clear();
+            pendingLoad = null;
+            suspended = false;
+            Time = 0;
+            Frame = 0;
+            QuitRequested = false;
+            ActiveScene = "";
         }
 
         public static void Report(Exception e)

@@ -1,0 +1,53 @@
+// Blank placeholders for what a scene builder and data/ left empty: missing art is a blank.
+// A serialized field of a game component (public or [SerializeField], not static) that is still null
+// and holds a GameObject, a Transform or an engine/UI component gets a new GameObject named after the
+// field, made a child of the component's own object (so it is kept, or cloned, with it) and holding
+// that component; a Sprite, AudioClip, Material or TMP_FontAsset field gets a blank asset named after
+// the field. The game's own component types, lists and other values are left alone.
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+
+static class Blanks
+{
+    static readonly Type[] AssetTypes = { typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(TMP_FontAsset) };
+
+    public static void Fill(Component c)
+    {
+        if (c == null || IsEngineType(c.GetType())) return;
+        for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                if (f.GetValue(c) as UnityEngine.Object) continue;
+                object blank = Blank(f.FieldType, f.Name, c.transform);
+                if (blank != null) f.SetValue(c, blank);
+            }
+        }
+    }
+
+    static bool IsEngineType(Type t)
+    {
+        return t.Assembly == typeof(GameObject).Assembly;
+    }
+
+    static object Blank(Type type, string name, Transform owner)
+    {
+        if (Array.IndexOf(AssetTypes, type) >= 0)
+        {
+            UnityEngine.Object asset = (UnityEngine.Object)Activator.CreateInstance(type);
+            asset.name = name;
+            return asset;
+        }
+        bool component = typeof(Component).IsAssignableFrom(type) && IsEngineType(type) && !type.IsAbstract;
+        if (type != typeof(GameObject) && !component) return null;
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(owner, false);
+        if (type == typeof(GameObject)) return go;
+        if (typeof(Transform).IsAssignableFrom(type)) return go.transform;
+        MethodInfo add = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type);
+        return add.Invoke(go, null);
+    }
+}
