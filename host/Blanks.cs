@@ -13,6 +13,9 @@ static class Blanks
 {
     static readonly Type[] AssetTypes = { typeof(Sprite), typeof(AudioClip), typeof(Material), typeof(TMP_FontAsset) };
 
+    /// <summary>Runtime state that starts empty in the scene and that code tests for null.</summary>
+    static readonly string[] StartEmpty = { "SkillController.CurrentHighlightedTarget", "UIManager.SpellbookInUse" };
+
     public static void Fill(Component c)
     {
         if (c == null || IsEngineType(c.GetType())) return;
@@ -21,7 +24,7 @@ static class Blanks
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
-                if (f.GetValue(c) as UnityEngine.Object) continue;
+                if (f.GetValue(c) as UnityEngine.Object || Array.IndexOf(StartEmpty, t.Name + "." + f.Name) >= 0) continue;
                 object blank = Blank(f.FieldType, f.Name, c.transform);
                 if (blank != null) f.SetValue(c, blank);
             }

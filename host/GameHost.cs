@@ -128,6 +128,7 @@ public class GameHost
     {
         Button button = Engine.Live<Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy);
         if (button == null) Console.WriteLine("No active button named " + name);
+        else if (!button.interactable || !button.enabled) Console.WriteLine(name + " is not interactable");
         else button.onClick.Invoke();
     }
 

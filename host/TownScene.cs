@@ -23,13 +23,13 @@ using static SceneKit;
 
 static class TownScene
 {
-    public const int TeamSlots = 4;
-    public const int SellSlots = 10;
+    const int TeamSlots = 4;
+    const int SellSlots = 10;
 
     public static void Build()
     {
         GameObject gameManager = Obj("GameManager");
-        DataTables tables = gameManager.AddComponent<DataTables>();
+        gameManager.AddComponent<DataTables>();
         ProgressManager progress = gameManager.AddComponent<ProgressManager>();
         EquipmentManager equipment = gameManager.AddComponent<EquipmentManager>();
         InventoryManager inventory = gameManager.AddComponent<InventoryManager>();
@@ -37,7 +37,7 @@ static class TownScene
 
         GameObject skillSlot = SkillSlotPrefab();
         GameObject perkSlot = PerkSlotPrefab();
-        UIManager ui = BuildMainMenuCanvas(skillSlot, perkSlot);
+        BuildMainMenuCanvas(skillSlot, perkSlot);
 
         TownManager town = Add<TownManager>("TownManager");
         EventController events = Add<EventController>("EventController");
@@ -259,7 +259,9 @@ static class TownScene
         {
             Transform slot = Add<Image>("TeamSlot" + (i + 1), town.TeamPanel).transform;
             Transform panel = Add<Image>("PortraitPanel", slot).transform;
-            Portrait(panel, "PortraitPicture").gameObject.SetActive(false);
+            DragHandlerCharacter portrait = Portrait(panel, "PortraitPicture");
+            portrait.gameObject.SetActive(false);
+            panel.gameObject.AddComponent<SelectionDetectorTown>().Char = portrait;
             Text(slot, "Name");
             bars[i] = Obj("EquipBar", slot).transform;
             EquipSlot(bars[i], "Weapon", EquipmentSlot.Weapon);
@@ -482,6 +484,7 @@ static class TownScene
         // ShowGameEnd adds this button's listener itself.
         town.EndScreenMainMenuButton = Add<Button>("EndScreenMainMenuButton", end);
         town.FirstTimeVictoryText = Obj("FirstTimeVictoryText", end, false);
+        Button(town.FirstTimeVictoryText.transform, "FirstTimeVictoryOkButton", town.BackToMainMenu);
     }
 
     // ---- prefabs ----

@@ -121,10 +121,12 @@ public class RecruitSlot : MonoBehaviour, ITooltippable, IPointerEnterHandler, I
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        if (Recruitable != null) UIManager.instance.ShowTooltip(transform.position, this);
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        UIManager.instance.HideTooltip();
     }
 
     public string GetDescription()

@@ -29,7 +29,8 @@
 //                              scene builder, where nothing has woken yet.
 //   Live<T>() / Live(Type)     live scene components of a type (inactive included), creation order.
 //   ScreenTexts()              (gameObject name, text) for every enabled TMP_Text / InputField with
-//                              non-empty text on an active-in-hierarchy scene object, creation order.
+//                              non-empty text on an active-in-hierarchy scene object not faded out
+//                              (a CanvasGroup at alpha 0 on it or a parent), creation order.
 //   PressKey(KeyCode)          Input.GetKeyDown(key) is true during the next Tick only.
 //   PressMouse(int)            Input.GetMouseButtonDown(button) likewise. Input.mousePosition is settable.
 //   bool QuitRequested         set by Application.Quit().
@@ -131,7 +132,7 @@ namespace StandIn
             List<(string, string)> found = new List<(string, string)>();
             foreach (GameObject g in objects)
             {
-                if (!g.InScene || !g.activeInHierarchy) continue;
+                if (!g.InScene || !g.activeInHierarchy || FadedOut(g.transform)) continue;
                 foreach (Component c in g.components)
                 {
                     string text = c is TMPro.TMP_Text t && t.enabled ? t.text : c is UnityEngine.UI.InputField f && f.enabled ? f.text : null;
@@ -139,6 +140,19 @@ namespace StandIn
                 }
             }
             return found;
+        }
+
+        // A CanvasGroup at alpha 0 on the object or a parent hides it from the screen.
+        static bool FadedOut(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                foreach (Component c in t.gameObject.components)
+                {
+                    if (c is CanvasGroup group && group.alpha <= 0f) return true;
+                }
+            }
+            return false;
         }
 
         public static void Run(float seconds)
