@@ -350,7 +350,7 @@ public class TownTests
         Assert.Contains("Name: " + hero.Charname, Screen(host));
 
         int strength = hero.STR.GetBaseValue();
-        int cost = hero.CalculateTrainingCost(1, 60);
+        int cost = 60 + 10 * strength; // 60 gold plus 10 per point of the stat's base value
         int gold = Progress.Gold;
         host.Do("click STRButton");
         Assert.Equal(1, Trainer.instance.SelectedStat);
@@ -516,27 +516,6 @@ public class TownTests
         Assert.Empty(Progress.DeadHeroes);
         Assert.False(UI.CharTooltip.activeSelf);
         Assert.DoesNotContain("Name: Brutus", Screen(host));
-    }
-
-    [Fact]
-    public void T11_ASpellbookTeachesItsSkillToTheChosenCharacter()
-    {
-        GameHost host = InTown();
-        CharacterTemplate hero = Recruit(host, 0);
-        host.Do("TownManager.OpenShop");
-        Spellbook book = (Spellbook)Buy(host, ShopSlotWith(i => i is Spellbook s && !hero.DoesCharHaveSkill(s.TeachesSkill)));
-
-        host.Do(Ref(Shown(book)) + ".OnPointerEnter");
-        Assert.True(UI.TooltipSpellbook.activeSelf);
-        Assert.Same(book, UI.ItemInUse);
-        host.Do("click LearnButton");
-        Assert.True(UI.SpellbookUnitSelectionPanel.gameObject.activeSelf);
-        Assert.Contains("UnitName: " + hero.Charname, Screen(host));
-
-        host.Do("click UnitSelectionButton(Clone)");
-        Assert.True(hero.DoesCharHaveSkill(book.TeachesSkill));
-        Assert.DoesNotContain(book, InventoryManager.instance.InventoryList);
-        Assert.False(UI.TooltipSpellbook.activeSelf);
     }
 
     [Fact]

@@ -90,7 +90,8 @@ namespace UnityEngine
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha = 1;
+        [SerializeField] float m_Alpha = 1;
+        public float alpha { get { return m_Alpha; } set { m_Alpha = System.Math.Clamp(value, 0f, 1f); } }
         public bool blocksRaycasts = true;
         public bool interactable = true;
     }
