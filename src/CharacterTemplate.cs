@@ -80,32 +80,8 @@ public class CharacterTemplate : ScriptableObject
     /// </summary>
     public void Initialize(int rarity, bool AI = false, int rarityBonus = 0, int maxRarity = 0, float statModifier = 0)
     {
-        if (rarity <= 0)
-        {
-            int roll = Random.Range(0, 100);
-            if (roll < GlobalVariables.instance.CharacterRarityLegendary + rarityBonus)
-            {
-                rarity = 5;
-            }
-            else if (roll < GlobalVariables.instance.CharacterRarityEpic + rarityBonus)
-            {
-                rarity = 4;
-            }
-            else if (roll < GlobalVariables.instance.CharacterRarityRare + rarityBonus)
-            {
-                rarity = 3;
-            }
-            else if (roll < GlobalVariables.instance.CharacterRarityUncommon + rarityBonus)
-            {
-                rarity = 2;
-            }
-            else
-            {
-                rarity = 1;
-            }
-        }
-        int cap = maxRarity > 0 ? maxRarity : (int)Rarity.Legendary;
-        characterRarity = (Rarity)Mathf.Clamp(rarity, 1, cap);
+        GlobalVariables g = GlobalVariables.instance;
+        characterRarity = Item.RollRarity(rarity, rarityBonus, maxRarity, g.CharacterRarityLegendary, g.CharacterRarityEpic, g.CharacterRarityRare, g.CharacterRarityUncommon);
 
         AIChar = AI;
         Charname = DataTables.instance.GetRandomCharacterName(this);

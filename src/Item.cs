@@ -17,30 +17,41 @@ public class Item : ScriptableObject
     public bool discounted;
 
     /// <summary>
-    /// A rarity of 1 to 5 is taken as given; 0 (or less) rolls one: a 0-99 roll under
-    /// EquipmentRarityLegendary + rarityBonus gives Legendary, else under Epic + bonus Epic, and so
-    /// on down to Common (cumulative thresholds, like the skill rolls). The result is capped at
-    /// maxRarity (0 = no cap below Legendary). Also rolls the price factor within
+    /// Rolls the rarity against the Equipment thresholds (RollRarity) and the price factor within
     /// +-ShopItemVariance.
     /// </summary>
     public virtual void Initialize(int rarity, int rarityBonus = 0, int maxRarity = 0)
     {
+        GlobalVariables g = GlobalVariables.instance;
+        itemRarity = RollRarity(rarity, rarityBonus, maxRarity, g.EquipmentRarityLegendary, g.EquipmentRarityEpic, g.EquipmentRarityRare, g.EquipmentRarityUncommon);
+
+        float variance = g.ShopItemVariance;
+        ValueModifier = Random.Range(1f - variance, 1f + variance);
+    }
+
+    /// <summary>
+    /// A rarity of 1 to 5 is taken as given; 0 (or less) rolls 0-99 against the cumulative
+    /// thresholds plus the bonus (under legendary + bonus gives Legendary, else under epic + bonus
+    /// Epic, and so on down to Common). The result is capped at maxRarity (0 = Legendary).
+    /// </summary>
+    public static Rarity RollRarity(int rarity, int bonus, int maxRarity, int legendary, int epic, int rare, int uncommon)
+    {
         if (rarity <= 0)
         {
             int roll = Random.Range(0, 100);
-            if (roll < GlobalVariables.instance.EquipmentRarityLegendary + rarityBonus)
+            if (roll < legendary + bonus)
             {
                 rarity = 5;
             }
-            else if (roll < GlobalVariables.instance.EquipmentRarityEpic + rarityBonus)
+            else if (roll < epic + bonus)
             {
                 rarity = 4;
             }
-            else if (roll < GlobalVariables.instance.EquipmentRarityRare + rarityBonus)
+            else if (roll < rare + bonus)
             {
                 rarity = 3;
             }
-            else if (roll < GlobalVariables.instance.EquipmentRarityUncommon + rarityBonus)
+            else if (roll < uncommon + bonus)
             {
                 rarity = 2;
             }
@@ -49,12 +60,8 @@ public class Item : ScriptableObject
                 rarity = 1;
             }
         }
-
         int cap = maxRarity > 0 ? maxRarity : (int)Rarity.Legendary;
-        itemRarity = (Rarity)Mathf.Clamp(rarity, 1, cap);
-
-        float variance = GlobalVariables.instance.ShopItemVariance;
-        ValueModifier = Random.Range(1f - variance, 1f + variance);
+        return (Rarity)Mathf.Clamp(rarity, 1, cap);
     }
 
     /// <summary>
