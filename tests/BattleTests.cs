@@ -4,29 +4,17 @@ using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Issue 10: the battle jobs, played through the host: main menu -> town -> StartFight (seed 1).
 public class BattleTests
 {
-    static BattleProcessor BP { get { return BattleProcessor.instance; } }
-    static ProgressManager Progress { get { return ProgressManager.instance; } }
-    static EnemyBattler Hero { get { return BP.HerosInBattle[0]; } }
-    static EnemyBattler Enemy { get { return BP.EnemiesInBattle[0]; } }
-
     // A new game; the first recruit joins the team; setup(hero, enemy) acts on the town's state
     // (skills learned, injuries, the emperor's wishes); then the fight starts.
     static GameHost InBattle(Action<CharacterTemplate, CharacterTemplate> setup = null, bool skipIntro = true)
     {
-        GameHost host = TestHost.New(out _);
-        host.Start();
-        host.Do("MainMenuScript.OpenNewGameMenu");
-        host.Do("MainMenuScript.StartGame");
-        if (Engine.ActiveScene != "Town") host.Do("MainMenuScript.CloseFirstGameMessage");
-        host.Do("wait 1");
-        host.Do("TownManager.OpenRecruitScreen");
-        host.Do("RecruitSlot#1.ShowDetails");
-        host.Do("RecruitShowcaseWindow.Recruitchosen");
-        host.Do("TownManager.CloseRecruitScreen");
+        GameHost host = InTown(out _);
+        Recruit(host, 0);
         host.Do("OptionsMenu.ToggleSkipBattleIntro " + skipIntro);
         setup?.Invoke(Progress.Team[0], Progress.EnemyTeam[0]);
         host.Do("TownManager.StartFight");
@@ -38,18 +26,6 @@ public class BattleTests
         return DataTables.instance.ListOfSkills.First(s => s.name == name);
     }
 
-    // Runs frames until the hero waits for a command on its turn.
-    static void HeroTurn(GameHost host)
-    {
-        for (int i = 0; i < 400 && !HeroMayAct(); i++) host.Do("wait 0.1");
-        Assert.True(HeroMayAct());
-    }
-
-    static bool HeroMayAct()
-    {
-        return BP.CurrentCharacter == Hero && Hero.CharacterState == EnemyBattler.CharacterStates.MOVE && !Hero.ActionCooldown && !BP.GameIsOver;
-    }
-
     // Runs frames until the chat window opens.
     static void UntilChat(GameHost host)
     {
@@ -57,59 +33,11 @@ public class BattleTests
         Assert.True(BP.ChatWindow.gameObject.activeSelf);
     }
 
-    // An arrow button pressed, then the 0.25 s button cooldown let run out.
-    static void Arrow(GameHost host, string direction)
-    {
-        host.Do("BattleProcessor.Arrow" + direction);
-        host.Do("wait 0.3");
-    }
-
-    // The arrow pointing from the hero at the unit.
-    static string Toward(EnemyBattler unit)
-    {
-        Vector3 d = unit.transform.position - Hero.transform.position;
-        return (d.y > 0 ? "N" : d.y < 0 ? "S" : "") + (d.x > 0 ? "E" : d.x < 0 ? "W" : "");
-    }
-
-    static int Distance(EnemyBattler unit)
-    {
-        Vector3 d = unit.transform.position - Hero.transform.position;
-        return Mathf.RoundToInt(Math.Max(Math.Abs(d.x), Math.Abs(d.y)));
-    }
-
-    // Hero turns spent stepping toward the enemy until it stands within range.
-    static void Approach(GameHost host, int range)
-    {
-        for (int i = 0; i < 20; i++)
-        {
-            HeroTurn(host);
-            if (Distance(Enemy) <= range) return;
-            Arrow(host, Toward(Enemy));
-        }
-        Assert.Fail("the enemy never came within " + range);
-    }
-
-    // Hero turns of melee until the battle ends.
-    static void FightToTheEnd(GameHost host)
-    {
-        for (int i = 0; i < 40 && !BP.GameIsOver; i++)
-        {
-            Approach(host, 1);
-            Arrow(host, Toward(Enemy));
-        }
-        Assert.True(BP.GameIsOver);
-    }
-
     static List<string> Log()
     {
         List<string> lines = new List<string>();
         foreach (Transform line in CombatLog.instance.TextArea) lines.Add(line.GetComponent<TMPro.TextMeshProUGUI>().text);
         return lines;
-    }
-
-    static string Ref<T>(T component) where T : Component
-    {
-        return typeof(T).Name + "#" + (Engine.Live<T>().IndexOf(component) + 1);
     }
 
     [Fact]

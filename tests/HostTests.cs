@@ -1,28 +1,17 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-
-// A host on a fresh engine with its own empty save folder.
-static class TestHost
-{
-    public static GameHost New(out string saveDir)
-    {
-        saveDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        return new GameHost(1, saveDir);
-    }
-}
+using static Play;
 
 public class HostTests
 {
     [Fact]
     public void StartsOnTheMainMenuWithTheHallOfFameAndTheContinueButtonFromTheSaves()
     {
-        GameHost host = TestHost.New(out string dir);
+        GameHost host = NewHost(out string dir);
         ES3.Save("HighScore1", new List<string> { "12", "Red Lions", "Ann", "Elf" }, "Profile.es3");
 
         string log = host.Start();

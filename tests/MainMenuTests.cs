@@ -4,18 +4,11 @@ using I2.Loc;
 using StandIn;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class MainMenuTests
 {
     static MainMenuScript Menu { get { return MainMenuScript.instance; } }
-
-    static GameHost Started(out string dir, Dictionary<string, object> profile = null)
-    {
-        GameHost host = TestHost.New(out dir);
-        foreach (var pair in profile ?? new Dictionary<string, object>()) ES3.Save(pair.Key, pair.Value, "Profile.es3");
-        host.Start();
-        return host;
-    }
 
     [Fact]
     public void M1_NewGameMenuOnAFreshProfileHasTheUnlockablesLocked()
@@ -49,7 +42,7 @@ public class MainMenuTests
     [Fact]
     public void M1_ASavedGameAsksFirst()
     {
-        GameHost host = TestHost.New(out _);
+        GameHost host = NewHost(out _);
         ES3.Save("Gold", 100);
         host.Start();
 

@@ -5,42 +5,22 @@ using StandIn;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // Issues 3 and 4: the rules the game's own classes carry, each through the first-commit code that
 // uses it, played through the host from the main menu (seed 1).
 public class RulesTests
 {
-    static TownManager Town { get { return TownManager.instance; } }
-    static ProgressManager Progress { get { return ProgressManager.instance; } }
-    static UIManager UI { get { return UIManager.instance; } }
-    static BattleProcessor BP { get { return BattleProcessor.instance; } }
-
     // Main menu -> New game -> start (past the first-game message) -> Town, with the first recruit
-    // in the team.
+    // in the team; on a fresh save folder, or on the one given.
     static GameHost InTownWithAHero(out CharacterTemplate hero, string dir = null)
     {
-        GameHost host = dir == null ? TestHost.New(out _) : new GameHost(1, dir);
+        GameHost host = dir == null ? NewHost(out _) : new GameHost(1, dir);
         host.Start();
-        host.Do("MainMenuScript.OpenNewGameMenu");
-        host.Do("MainMenuScript.StartGame");
-        if (Engine.ActiveScene != "Town") host.Do("MainMenuScript.CloseFirstGameMessage");
-        host.Do("wait 1");
-        host.Do("TownManager.OpenRecruitScreen");
-        host.Do("RecruitSlot#1.ShowDetails");
-        host.Do("RecruitShowcaseWindow.Recruitchosen");
-        host.Do("TownManager.CloseRecruitScreen");
+        ToTown(host);
+        Recruit(host, 0);
         hero = Progress.Team[0];
         return host;
-    }
-
-    static string Ref<T>(T component) where T : Component
-    {
-        return typeof(T).Name + "#" + (Engine.Live<T>().IndexOf(component) + 1);
-    }
-
-    static ItemDetails Shown(Item item)
-    {
-        return Engine.Live<ItemDetails>().First(d => d.containeditem == item && d.GetComponent<DragHandlerItem>() != null);
     }
 
     static T Private<T>(object owner, string field)
@@ -61,8 +41,7 @@ public class RulesTests
     // The character sheet of the first team member, as hovering its portrait opens it.
     static void OpenSheet(GameHost host)
     {
-        DragHandlerCharacter portrait = Town.TeamPanel.GetChild(0).Find("PortraitPanel/PortraitPicture").GetComponent<DragHandlerCharacter>();
-        host.Do(Ref(portrait) + ".OnPointerEnter");
+        host.Do(Ref(Portrait(0)) + ".OnPointerEnter");
     }
 
     // The tooltip of the sheet's element of that type, as hovering it shows it.
@@ -127,12 +106,7 @@ public class RulesTests
         int[] before = main.Select(s => s.GetValue() - s.GetPerkModifiers()).ToArray();
 
         host.Do("TownManager.StartFight");
-        // The battle's result as BattleProcessor's VICTORY records it, then the way back to town.
-        Progress.TotalWins++;
-        Progress.ProgressionLevelWins++;
-        Progress.ProgressionList.Add(true);
-        host.Do("BattleProcessor.EndBattle");
-        host.Do("wait 1");
+        BackFromAWonFight(host);
 
         Assert.Equal("Town", Engine.ActiveScene);
         Assert.NotEqual("", hero.Title);
@@ -197,7 +171,7 @@ public class RulesTests
         Skill first = hero.Skill1;
         host.Do("TownManager.OpenShop");
         List<Spellbook> books = Town.ShopList.OfType<Spellbook>().GroupBy(b => b.TeachesSkill).Select(g => g.First()).Where(b => b.TeachesSkill != first).Take(2).ToList();
-        foreach (Spellbook book in books) host.Do(Ref(Engine.Live<ShopSlot>().First(s => s.Item != null && s.Item.containeditem == book)) + ".BuyItem");
+        foreach (Spellbook book in books) Buy(host, Engine.Live<ShopSlot>().First(s => s.Item != null && s.Item.containeditem == book));
         Spellbook again = Object.Instantiate(books[0]);
         InventoryManager.instance.AddToInventory(again);
         host.Do("wait 0.1");
@@ -242,26 +216,8 @@ public class RulesTests
         ShopSlot sale = slots.Where(s => s.SaleIcon.activeSelf).OrderBy(s => int.Parse(s.GoldCost.text)).First();
         int price = int.Parse(sale.GoldCost.text);
         int gold = Progress.Gold;
-        host.Do(Ref(sale) + ".BuyItem");
+        Buy(host, sale);
         Assert.Equal(gold - price, Progress.Gold);
-    }
-
-    // Hero turns of melee, stepping toward the enemy, until the battle ends.
-    static void FightToTheEnd(GameHost host)
-    {
-        for (int i = 0; i < 400 && !BP.GameIsOver; i++)
-        {
-            EnemyBattler hero = BP.HerosInBattle[0], enemy = BP.EnemiesInBattle[0];
-            if (BP.CurrentCharacter != hero || hero.CharacterState != EnemyBattler.CharacterStates.MOVE || hero.ActionCooldown)
-            {
-                host.Do("wait 0.1");
-                continue;
-            }
-            Vector3 d = enemy.transform.position - hero.transform.position;
-            host.Do("BattleProcessor.Arrow" + (d.y > 0 ? "N" : d.y < 0 ? "S" : "") + (d.x > 0 ? "E" : d.x < 0 ? "W" : ""));
-            host.Do("wait 0.3");
-        }
-        Assert.True(BP.GameIsOver);
     }
 
     // Issue 3, rarity rolls: a reward's rarity is rolled against the thresholds raised by half the
@@ -313,8 +269,7 @@ public class RulesTests
     [Fact]
     public void AKeyRebindingSavedWithThePreferencesMovesTheHeroAfterTheNextStart()
     {
-        GameHost host = TestHost.New(out string dir);
-        host.Start();
+        GameHost host = Started(out string dir);
         // The bindings as a rebinding would leave them: up on Q, up-left on W.
         KeyBindingManager.keyDict[KeyAction.up] = KeyCode.Q;
         KeyBindingManager.keyDict[KeyAction.upleft] = KeyCode.W;
@@ -327,7 +282,7 @@ public class RulesTests
         host.Do("OptionsMenu.ToggleSkipBattleIntro true");
         host.Do("TownManager.StartFight");
         EnemyBattler hero = BP.HerosInBattle[0];
-        for (int i = 0; i < 100 && !(BP.CurrentCharacter == hero && hero.CharacterState == EnemyBattler.CharacterStates.MOVE && !hero.ActionCooldown); i++) host.Do("wait 0.1");
+        HeroTurn(host);
         Vector3 start = hero.transform.position;
 
         host.Do("key Q");

@@ -6,57 +6,29 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Issue 11: save and continue across two starts of the host, preferences and profile at the next
 // start, and the end of a run (won or lost) with the profile and hall of fame it leaves.
 public class SaveAndEndTests
 {
-    static ProgressManager Progress { get { return ProgressManager.instance; } }
-    static TownManager Town { get { return TownManager.instance; } }
-
-    static string Ref<T>(T component) where T : Component
-    {
-        return typeof(T).Name + "#" + (Engine.Live<T>().IndexOf(component) + 1);
-    }
-
     // A first start on Profile.es3 as earlier runs left it; the New Game screen set by the commands
     // given, then started (past the first-game message) into the town, the manager's welcome closed.
     static GameHost NewGame(out string dir, Dictionary<string, object> profile, params string[] settings)
     {
-        GameHost host = TestHost.New(out dir);
-        foreach (var pair in profile ?? new Dictionary<string, object>()) ES3.Save(pair.Key, pair.Value, "Profile.es3");
-        host.Start();
-        host.Do("MainMenuScript.OpenNewGameMenu");
-        foreach (string command in settings) host.Do(command);
-        host.Do("MainMenuScript.StartGame");
-        if (Engine.ActiveScene != "Town") host.Do("MainMenuScript.CloseFirstGameMessage");
-        host.Do("wait 1");
+        GameHost host = InTown(out dir, profile, settings);
         host.Do("click InfoOkButton");
         return host;
     }
 
-    static void Recruit(GameHost host, int slot)
-    {
-        host.Do("TownManager.OpenRecruitScreen");
-        host.Do("RecruitSlot#" + slot + ".ShowDetails");
-        host.Do("RecruitShowcaseWindow.Recruitchosen");
-        host.Do("TownManager.CloseRecruitScreen");
-    }
-
-    static Item Buy(GameHost host, Func<Item, bool> match)
+    // The cheapest item of the shop that matches, bought (the shop opened and closed for it).
+    static Item BuyCheapest(GameHost host, Func<Item, bool> match)
     {
         host.Do("TownManager.OpenShop");
-        ShopSlot slot = Engine.Live<ShopSlot>().Where(s => s.Item.containeditem != null && match(s.Item.containeditem))
-            .OrderBy(s => s.Item.containeditem.GetShopValue()).First();
-        Item item = slot.Item.containeditem;
-        host.Do(Ref(slot) + ".BuyItem");
+        Item item = Buy(host, Engine.Live<ShopSlot>().Where(s => s.Item.containeditem != null && match(s.Item.containeditem))
+            .OrderBy(s => s.Item.containeditem.GetShopValue()).First());
         host.Do("TownManager.CloseShop");
         return item;
-    }
-
-    static DragHandlerItem Shown(Item item)
-    {
-        return Engine.Live<DragHandlerItem>().First(d => d.GetComponent<ItemDetails>().containeditem == item);
     }
 
     // A fight from the town to its result and back: the fight is started, the chat closed, then the
@@ -123,16 +95,16 @@ public class SaveAndEndTests
     public void M3_AGameLeftInTownContinuesAtTheNextStartAsItWasSaved()
     {
         GameHost host = NewGame(out string dir, null, "MainMenuScript.ChooseEasy", "set InputField.text \"Brass Knuckles\"");
+        Recruit(host, 0);
         Recruit(host, 1);
-        Recruit(host, 2);
         host.Do("TownManager.OpenRecruitScreen");
-        host.Do("drop " + Ref(Town.TeamPanel.GetChild(1).Find("PortraitPanel/PortraitPicture").GetComponent<DragHandlerCharacter>()) + " RosterPanel");
+        host.Do("drop " + Ref(Portrait(1)) + " RosterPanel");
         host.Do("TownManager.CloseRecruitScreen");
-        Equipment gear = (Equipment)Buy(host, i => i is Equipment);
-        Buy(host, i => !(i is Equipment));
+        Equipment gear = (Equipment)BuyCheapest(host, i => i is Equipment);
+        BuyCheapest(host, i => !(i is Equipment));
         host.Do("TownManager.OpenShop");
         NewEquipmentSlot slot = Engine.Live<NewEquipmentSlot>().Single(s => s.transform.parent == Town.H1EquipBar && s.equipSlot == gear.equipSlot);
-        host.Do("drop " + Ref(Shown(gear)) + " " + Ref(slot));
+        host.Do("drop " + Ref(Shown(gear).GetComponent<DragHandlerItem>()) + " " + Ref(slot));
         host.Do("TownManager.CloseShop");
 
         // A fight (it saves first), lost, and back to town: the new round's shop, recruits, enemy
@@ -209,7 +181,7 @@ public class SaveAndEndTests
         foreach (string done in new[] { "DeadisDead", "Burlyenemies", "Longtournament", "NeedyEmperor", "Randomskills", "Nodeaths", "Nolosses" }) profile["ChallengeCompleted" + done] = true;
         GameHost host = NewGame(out string dir, profile, "set InputField.text \"Brass Knuckles\"", "set AdditionalGloryToggle.isOn true", "MainMenuScript.ToggleAdditionalGlory true", "set Challenge6Toggle.isOn true");
         Assert.Equal((1, true), (GlobalVariables.instance.GloryLevel, GlobalVariables.instance.ChallengeSmallTeam));
-        Recruit(host, 1);
+        Recruit(host, 0);
         CharacterTemplate hero = Progress.Team[0];
 
         // Five levels of three fights, all won, then the final: a full tournament takes sixteen
@@ -265,7 +237,7 @@ public class SaveAndEndTests
     {
         // The no-losses challenge allows one loss a level.
         GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "set Challenge8Toggle.isOn true");
-        Recruit(host, 1);
+        Recruit(host, 0);
         Fight(host, win: false);
 
         Assert.True(Progress.GameHasEnded);
@@ -289,7 +261,7 @@ public class SaveAndEndTests
     public void T12_AnEndlessRunLostKeepsItsWinsAsTheEndlessRecord()
     {
         GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set InputField.text \"Brass Knuckles\"", "set EndlessModeToggle.isOn true");
-        Recruit(host, 1);
+        Recruit(host, 0);
         CharacterTemplate hero = Progress.Team[0];
         Fight(host, win: true);
         host.Do("wait 3");

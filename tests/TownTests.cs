@@ -5,66 +5,14 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Issue 9: the town jobs, played through the host from the main menu (seed 1).
 public class TownTests
 {
-    static TownManager Town { get { return TownManager.instance; } }
-    static ProgressManager Progress { get { return ProgressManager.instance; } }
-    static UIManager UI { get { return UIManager.instance; } }
-
-    // Main menu -> New game -> start (past the first-game message) -> Town, info screen closed.
-    static GameHost InTown(Dictionary<string, object> profile = null, params string[] newGameSettings)
-    {
-        GameHost host = TestHost.New(out _);
-        foreach (var pair in profile ?? new Dictionary<string, object>()) ES3.Save(pair.Key, pair.Value, "Profile.es3");
-        host.Start();
-        host.Do("MainMenuScript.OpenNewGameMenu");
-        foreach (string command in newGameSettings) host.Do(command);
-        host.Do("MainMenuScript.StartGame");
-        if (Engine.ActiveScene != "Town") host.Do("MainMenuScript.CloseFirstGameMessage");
-        host.Do("wait 1");
-        return host;
-    }
-
-    // "Type#n" for a live component, as the host addresses it.
-    static string Ref<T>(T component) where T : Component
-    {
-        return typeof(T).Name + "#" + (Engine.Live<T>().IndexOf(component) + 1);
-    }
-
-    static string Screen(GameHost host)
-    {
-        return host.Do("screen");
-    }
-
-    // Recruits the recruit slot at index (0-based) through the showcase window.
-    static CharacterTemplate Recruit(GameHost host, int index)
-    {
-        host.Do("TownManager.OpenRecruitScreen");
-        RecruitSlot slot = Engine.Live<RecruitSlot>()[index];
-        CharacterTemplate recruit = slot.Recruitable;
-        host.Do(Ref(slot) + ".ShowDetails");
-        host.Do("RecruitShowcaseWindow.Recruitchosen");
-        host.Do("TownManager.CloseRecruitScreen");
-        return recruit;
-    }
-
     static ShopSlot ShopSlotWith(System.Func<Item, bool> match)
     {
         return Engine.Live<ShopSlot>().First(s => s.Item != null && s.Item.containeditem != null && match(s.Item.containeditem));
-    }
-
-    static Item Buy(GameHost host, ShopSlot slot)
-    {
-        Item item = slot.Item.containeditem;
-        host.Do(Ref(slot) + ".BuyItem");
-        return item;
-    }
-
-    static ItemDetails Shown(Item item)
-    {
-        return Engine.Live<ItemDetails>().First(d => d.containeditem == item && d.GetComponent<DragHandlerItem>() != null);
     }
 
     static Slot EmptyInventorySlot()
@@ -75,7 +23,7 @@ public class TownTests
     [Fact]
     public void T1_ANewGameEntersTownWithShopRecruitsEnemiesChartAndTheManagersWelcome()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
 
         Assert.Equal("Town", Engine.ActiveScene);
         Assert.Equal(ChangingVariables.instance.ShopItems, Town.ShopList.Count);
@@ -98,7 +46,7 @@ public class TownTests
     [Fact]
     public void T1_BackFromABattleTheRunsObjectsStayAndTheNewTownRedrawsThem()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
         ProgressManager progress = Progress;
         UIManager ui = UI;
@@ -106,12 +54,7 @@ public class TownTests
 
         host.Do("TownManager.StartFight");
         Assert.Equal("GladGBattle", Engine.ActiveScene);
-        // The battle's result as BattleProcessor's VICTORY records it, then the way back to town.
-        Progress.TotalWins++;
-        Progress.ProgressionLevelWins++;
-        Progress.ProgressionList.Add(true);
-        host.Do("BattleProcessor.EndBattle");
-        host.Do("wait 1");
+        BackFromAWonFight(host);
 
         Assert.Equal("Town", Engine.ActiveScene);
         Assert.Same(progress, Engine.Live<ProgressManager>().Single());
@@ -138,7 +81,7 @@ public class TownTests
     [Fact]
     public void T1_EndlessModeShowsTheWinCounterInsteadOfTheChart()
     {
-        GameHost host = InTown(new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set EndlessModeToggle.isOn true");
+        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set EndlessModeToggle.isOn true");
 
         Assert.True(GlobalVariables.instance.EndlessModeActivated);
         Assert.False(Town.ProgressionWindow.gameObject.activeSelf);
@@ -148,7 +91,7 @@ public class TownTests
     [Fact]
     public void T2_TheShopSellsIntoTheInventoryForGold()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         host.Do("TownManager.OpenShop");
         Assert.True(Town.ShopBackground.gameObject.activeSelf);
         Assert.True(Town.Inventory.gameObject.activeSelf);
@@ -173,7 +116,7 @@ public class TownTests
     [Fact]
     public void T2_WithoutGoldOrRoomTheShopShowsItsErrorAndKeepsTheItem()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         host.Do("TownManager.OpenShop");
         Buy(host, Engine.Live<ShopSlot>().OrderByDescending(s => s.Item.containeditem.GetShopValue()).First());
         int gold = Progress.Gold;
@@ -195,7 +138,7 @@ public class TownTests
     [Fact]
     public void T3_TheSellWindowPaysItsPriceAndReturnsWhatIsLeft()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         host.Do("TownManager.OpenShop");
         Item first = Buy(host, Engine.Live<ShopSlot>()[0]);
         Item second = Buy(host, Engine.Live<ShopSlot>()[1]);
@@ -226,7 +169,7 @@ public class TownTests
     [Fact]
     public void T4_GearDraggedOntoItsSlotIsWornAndDraggedBackIsTakenOff()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
         host.Do("TownManager.OpenShop");
         Equipment gear = (Equipment)Buy(host, ShopSlotWith(i => i is Equipment e && e.STRmodifier + e.AGImodifier + e.WISmodifier + e.VITmodifier > 0));
@@ -260,7 +203,7 @@ public class TownTests
     [Fact]
     public void T5_AChosenRecruitJoinsTheTeamForItsPrice()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         host.Do("TownManager.OpenRecruitScreen");
         Assert.True(Town.RecruitBackground.gameObject.activeSelf);
         RecruitSlot slot = Engine.Live<RecruitSlot>()[0];
@@ -287,7 +230,7 @@ public class TownTests
     [Fact]
     public void T5_ARecruitTooDearIsRefused()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         List<RecruitSlot> byPrice = Engine.Live<RecruitSlot>().OrderByDescending(s => s.Recruitable.GetShopValue()).ToList();
         RecruitSlot dear = byPrice[0];
         Recruit(host, Engine.Live<RecruitSlot>().IndexOf(byPrice[1]));
@@ -307,7 +250,7 @@ public class TownTests
     [Fact]
     public void T6_PortraitsMoveBetweenTeamSlotsAndTheRoster()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate first = Recruit(host, 0);
         CharacterTemplate second = Recruit(host, 1);
         host.Do("TownManager.OpenRecruitScreen");
@@ -337,11 +280,11 @@ public class TownTests
     [Fact]
     public void T7_TheTrainerRaisesAStatOrHealsForGoldAndRefusesWithoutIt()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
         host.Do("TownManager.OpenGuildhouse");
         Assert.True(Town.GuildHouseBackground.gameObject.activeSelf);
-        DragHandlerCharacter portrait = Town.TeamPanel.GetChild(0).Find("PortraitPanel/PortraitPicture").GetComponent<DragHandlerCharacter>();
+        DragHandlerCharacter portrait = Portrait(0);
         DragHandlerCharacter seat = Trainer.instance.TrainBar.Find("PortraitPicture").GetComponent<DragHandlerCharacter>();
 
         host.Do("drop " + Ref(portrait) + " " + Ref(seat));
@@ -385,7 +328,7 @@ public class TownTests
     [Fact]
     public void T8_TheLobbyShowsTheEnemyTeamAndTheEmperorsWishes()
     {
-        GameHost host = InTown(new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "set Challenge2Toggle.isOn true");
+        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "set Challenge2Toggle.isOn true");
         Assert.True(GlobalVariables.instance.ChallengeNeedyEmperor);
 
         host.Do("TownManager.OpenLobby");
@@ -406,8 +349,7 @@ public class TownTests
     [Fact]
     public void T9_AFightNeedsATeamThenSavesAndGoesToTheArena()
     {
-        GameHost host = TestHost.New(out string dir);
-        host.Start();
+        GameHost host = Started(out string dir);
         host.Do("MainMenuScript.OpenNewGameMenu");
         host.Do("MainMenuScript.StartGame");
         host.Do("MainMenuScript.CloseFirstGameMessage");
@@ -427,7 +369,7 @@ public class TownTests
     [Fact]
     public void T10_AnEventShowsItsChoicesAppliesTheChosenActionAndCloses()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
         Progress.NextEvent = DataTables.instance.ListOfEvents.Single(e => e.id == 1);
 
@@ -460,7 +402,7 @@ public class TownTests
     [Fact]
     public void T10_EventActionsBringCharactersAndContinuationEventsFollow()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         Recruit(host, 0);
 
         Progress.NextEvent = DataTables.instance.ListOfEvents.Single(e => e.id == 8);
@@ -487,9 +429,9 @@ public class TownTests
     [Fact]
     public void T11_TheCharacterSheetRenamesForgetsAndRetires()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
-        DragHandlerCharacter portrait = Town.TeamPanel.GetChild(0).Find("PortraitPanel/PortraitPicture").GetComponent<DragHandlerCharacter>();
+        DragHandlerCharacter portrait = Portrait(0);
 
         host.Do(Ref(portrait) + ".OnPointerEnter");
         Assert.True(UI.CharTooltip.activeSelf);
@@ -521,7 +463,7 @@ public class TownTests
     [Fact]
     public void Tooltips_HoveringShowsTheTextAndLeavingHidesIt()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         CharacterTemplate hero = Recruit(host, 0);
         host.Do("TownManager.OpenShop");
         Item item = Buy(host, ShopSlotWith(i => i is Equipment));
@@ -544,7 +486,7 @@ public class TownTests
         Assert.False(UI.Tooltip.activeSelf);
         host.Do("TownManager.CloseRecruitScreen");
 
-        DragHandlerCharacter portrait = Town.TeamPanel.GetChild(0).Find("PortraitPanel/PortraitPicture").GetComponent<DragHandlerCharacter>();
+        DragHandlerCharacter portrait = Portrait(0);
         host.Do(Ref(portrait) + ".OnPointerEnter");
         TooltippableGeneral strength = Engine.Live<TooltippableGeneral>().First(t => t.type == "STR");
         host.Do(Ref(strength) + ".OnPointerEnter");
@@ -567,7 +509,7 @@ public class TownTests
     [Fact]
     public void Tooltips_PerkSlotsShowThePerk()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         host.Do("TownManager.OpenRecruitScreen");
         RecruitSlot slot = Engine.Live<RecruitSlot>().First(s => s.Recruitable.CharacterPerks.Count > 0);
         host.Do(Ref(slot) + ".ShowDetails");
@@ -585,7 +527,7 @@ public class TownTests
     [Fact]
     public void DataTablesFillEveryTierFromTheShippedData()
     {
-        GameHost host = InTown();
+        GameHost host = InTown(out _);
         DataTables tables = DataTables.instance;
         tables.ListOfSkillsLevel1.Clear();
         tables.ListOfPerksLevel1.Clear();
