@@ -1,5 +1,5 @@
 // Blank placeholders for what a scene builder and data/ left empty: missing art is a blank.
-// A serialized field of a game component (public or [SerializeField], not static) that is still null
+// A serialized field of a game component (GameData.Fields: public or [SerializeField]) that is still null
 // and holds a GameObject, a Transform or an engine/UI component gets a new GameObject named after the
 // field, made a child of the component's own object (so it is kept, or cloned, with it) and holding
 // that component; a Sprite, AudioClip, Material or TMP_FontAsset field gets a blank asset named after
@@ -19,15 +19,11 @@ static class Blanks
     public static void Fill(Component c)
     {
         if (c == null || IsEngineType(c.GetType())) return;
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+        foreach (FieldInfo f in GameData.Fields(c.GetType()))
         {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
-                if (f.GetValue(c) as UnityEngine.Object || Array.IndexOf(StartEmpty, t.Name + "." + f.Name) >= 0) continue;
-                object blank = Blank(f.FieldType, f.Name, c.transform);
-                if (blank != null) f.SetValue(c, blank);
-            }
+            if (f.GetValue(c) as UnityEngine.Object || Array.IndexOf(StartEmpty, f.DeclaringType.Name + "." + f.Name) >= 0) continue;
+            object blank = Blank(f.FieldType, f.Name, c.transform);
+            if (blank != null) f.SetValue(c, blank);
         }
     }
 

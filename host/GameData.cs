@@ -92,7 +92,7 @@ public static class GameData
     }
 
     // The fields Unity serializes: public or [SerializeField], on the type and its bases.
-    static FieldInfo[] Fields(Type type)
+    public static FieldInfo[] Fields(Type type)
     {
         List<FieldInfo> fields = new List<FieldInfo>();
         for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
