@@ -222,8 +222,8 @@ static class BattleScene
     static GameObject RewardSlotPrefab()
     {
         GameObject go = SceneKit.Prefab("RewardSlot");
-        go.AddComponent<Button>();
         RewardButton reward = go.AddComponent<RewardButton>();
+        go.AddComponent<Button>().onClick.AddListener(reward.PickReward);
         reward.FadeCanvas = go.AddComponent<CanvasGroup>();
         go.AddComponent<GlowEffect>().Glow = SceneKit.Add<Image>("Glow", go.transform, false);
         reward.RewardSlot = SceneKit.Add<Image>("RewardPicture", go.transform).gameObject;

@@ -108,6 +108,10 @@ public class GameHost
             case "click":
                 Click(rest);
                 return;
+            case "mouse":
+                Engine.MouseOver = words.Count > 2 ? (Target(words[2]).obj as Component)?.gameObject : null;
+                Engine.PressMouse(int.Parse(words[1]));
+                return;
             case "drop":
                 Drop(Target(words[1]).obj as Component, Target(words[2]).obj as Component);
                 return;
@@ -124,12 +128,16 @@ public class GameHost
         Call(words[0].Substring(0, dot), words[0].Substring(dot + 1), words.Skip(1).ToList());
     }
 
-    static void Click(string name)
+    // A button runs its onClick listeners; a toggle flips isOn, which raises its onValueChanged.
+    static void Click(string text)
     {
-        Button button = Engine.Live<Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy);
-        if (button == null) Console.WriteLine("No active button named " + name);
-        else if (!button.interactable || !button.enabled) Console.WriteLine(name + " is not interactable");
-        else button.onClick.Invoke();
+        string[] parts = text.Split('#');
+        List<Selectable> named = Engine.Live<Selectable>().Where(s => s.name == parts[0] && (s is Button || s is Toggle)).ToList();
+        Selectable control = parts.Length > 1 ? named.ElementAtOrDefault(int.Parse(parts[1]) - 1) : named.FirstOrDefault(s => s.gameObject.activeInHierarchy);
+        if (control == null || !control.gameObject.activeInHierarchy) Console.WriteLine("No active button or toggle " + text);
+        else if (!control.interactable || !control.enabled) Console.WriteLine(text + " is not interactable");
+        else if (control is Toggle toggle) toggle.isOn = !toggle.isOn;
+        else ((Button)control).onClick.Invoke();
     }
 
     // As the event system drags one object onto another.
@@ -166,6 +174,11 @@ public class GameHost
         int dot = path.LastIndexOf('.');
         string name = path.Substring(dot + 1);
         (Type type, object obj) = Target(path.Substring(0, dot), name);
+        if (type.Assembly != typeof(GameObject).Assembly)
+        {
+            Console.WriteLine("set writes only what a control writes, not " + type.Name + "." + name);
+            return;
+        }
         FieldInfo field = type.GetField(name, Members);
         PropertyInfo property = field == null ? type.GetProperty(name, Members) : null;
         if (field != null) field.SetValue(obj, Convert(value, field.FieldType));
@@ -176,6 +189,11 @@ public class GameHost
     static void Call(string target, string name, List<string> args)
     {
         (Type type, object obj) = Target(target, name);
+        if (name == nameof(DataTables.ExtraDLCAdjustments))
+        {
+            Console.WriteLine("The expansion content stays locked");
+            return;
+        }
         MethodInfo method = type.GetMethods(Members)
             .Where(m => m.Name == name && (obj != null || m.IsStatic) && Fits(m, args.Count))
             .OrderBy(m => m.GetParameters().Length == args.Count ? 0 : 1)

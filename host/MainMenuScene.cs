@@ -1,9 +1,12 @@
 // Builds the "MainMenu" scene: first the persistent managers (each on its own object, since a
 // duplicate destroys its whole object on a later MainMenu load), then the menu canvas with what
-// MainMenuScript and LanguageSelector reach, and the hall-of-fame prefabs. Labels that no code writes
+// MainMenuScript and LanguageSelector reach, and the hall-of-fame prefabs. Buttons and toggles get
+// the listeners the scene would hold, so `click <name>` works. Labels that no code writes
 // show their I2 term, as every text does here (no language source ships).
+using I2.Loc;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using static SceneKit;
 
@@ -17,26 +20,36 @@ static class MainMenuScene
         Transform canvas = Obj("Canvas").transform;
         MainMenuScript menu = canvas.gameObject.AddComponent<MainMenuScript>();
 
-        LabeledButton(canvas, "NewGameButton", "UI.MAINMENU/UI.MAINMENU_newgame");
-        menu.ContinueGameButton = LabeledButton(canvas, "ContinueGameButton", "UI.MAINMENU/UI.MAINMENU_continue").gameObject;
+        LabeledButton(canvas, "NewGameButton", "UI.MAINMENU/UI.MAINMENU_newgame", menu.OpenNewGameMenu);
+        menu.ContinueGameButton = LabeledButton(canvas, "ContinueGameButton", "UI.MAINMENU/UI.MAINMENU_continue", menu.ContinueGame).gameObject;
         menu.ContinueGameButton.AddComponent<CanvasGroup>();
-        LabeledButton(canvas, "HallOfFameButton", "UI.MAINMENU/UI.MAINMENU_halloffame");
-        LabeledButton(canvas, "CreditsButton", "UI.MAINMENU/UI.MAINMENU_credits");
-        LabeledButton(canvas, "MenuOptionsButton", "UI.MAINMENU/UI.MAINMENU_options");
-        LabeledButton(canvas, "WebsiteButton", "UI.MAINMENU/UI.MAINMENU_website");
-        LabeledButton(canvas, "QuitButton", "UI.MAINMENU/UI.MAINMENU_quit");
+        LabeledButton(canvas, "HallOfFameButton", "UI.MAINMENU/UI.MAINMENU_halloffame", menu.ToggleHallOfFame);
+        LabeledButton(canvas, "CreditsButton", "UI.MAINMENU/UI.MAINMENU_credits", menu.ShowCredits);
+        LabeledButton(canvas, "MenuOptionsButton", "UI.MAINMENU/UI.MAINMENU_options", menu.OpenOptions);
+        Button(canvas, "MenuTutorialButton", menu.StartTutorial);
+        LabeledButton(canvas, "WebsiteButton", "UI.MAINMENU/UI.MAINMENU_website", menu.OpenWebsite);
+        LabeledButton(canvas, "QuitButton", "UI.MAINMENU/UI.MAINMENU_quit", menu.QuitGame);
 
+        // The language button opens the list; a language's button sets it (as I2's SetLanguage does), then SelectLanguage.
         LanguageSelector language = Add<LanguageSelector>("LanguageSelectionButton", canvas);
+        language.gameObject.AddComponent<Button>().onClick.AddListener(language.ToggleSelectMenu);
         menu.LanguageSelectionButton = language.gameObject;
         language.CurrentLanguageText = Text(language.transform, "CurrentLanguageText", "");
         language.SelectMenu = Obj("SelectMenu", language.transform, false);
+        foreach (string code in new[] { "en", "fi", "ru", "ja", "fr", "de", "ko", "es-ES", "es-US", "it", "pt-BR", "zh-CN", "pl" })
+        {
+            Button(language.SelectMenu.transform, "Language_" + code, () => { LocalizationManager.CurrentLanguageCode = code; language.SelectLanguage(); });
+        }
 
         BuildNewGameScreen(menu, canvas);
 
         menu.NewGameWarning = Obj("NewGameWarning", canvas, false);
         Text(menu.NewGameWarning.transform, "NewGameWarningText", "UI.NEWGAME/UI.NEWGAME_warning");
+        Button(menu.NewGameWarning.transform, "AcceptWarningButton", menu.AcceptWarning);
+        Button(menu.NewGameWarning.transform, "CancelWarningButton", menu.CancelWarning);
         menu.FirstGameMessage = Obj("FirstGameMessage", canvas, false);
         Text(menu.FirstGameMessage.transform, "FirstGameMessageText", "UI.NEWGAME/UI.NEWGAME_firstgame");
+        Button(menu.FirstGameMessage.transform, "FirstGameMessageOkButton", menu.CloseFirstGameMessage);
 
         menu.CreditsWindow = Obj("CreditsWindow", canvas, false);
         Transform credits = menu.CreditsWindow.transform;
@@ -45,8 +58,9 @@ static class MainMenuScene
         menu.CreditsTextColumn2 = Text(credits, "CreditsTextColumn2", "");
         menu.CreditsLogo = Add<Image>("CreditsLogo", credits);
         menu.TranslationCredits = Add<Image>("TranslationCredits", credits, false);
-        menu.CreditsBackwards = Add<Button>("CreditsBackwards", credits);
-        menu.CreditsForwards = Add<Button>("CreditsForwards", credits);
+        menu.CreditsBackwards = Button(credits, "CreditsBackwards", menu.ScrollDownCredits);
+        menu.CreditsForwards = Button(credits, "CreditsForwards", menu.ScrollUpCredits);
+        Button(credits, "CloseCreditsButton", menu.ShowCredits);
 
         menu.HallOfFameWindow = Obj("HallOfFameWindow", canvas, false);
         Transform hall = menu.HallOfFameWindow.transform;
@@ -56,6 +70,7 @@ static class MainMenuScene
         menu.HallOfFameReservedText = Text(hall, "HallOfFameReservedText", "UI.HALLOFFAME/UI.HALLOFFAME_reserved").gameObject;
         menu.HallOfFameReservedText.SetActive(false);
         menu.HallOfFameEntryPrefab = HallOfFameEntryPrefab();
+        Button(hall, "CloseHallOfFameButton", menu.ToggleHallOfFame);
     }
 
     static void BuildManagers()
@@ -75,16 +90,19 @@ static class MainMenuScene
         Add<InputManager>("InputManager");
 
         OptionsMenu options = Add<OptionsMenu>("OptionsMenu");
-        options.OptionsButton = LabeledButton(options.transform, "OptionsButton", "UI.OPTIONS/UI.OPTIONS_button").gameObject;
+        options.OptionsButton = LabeledButton(options.transform, "OptionsButton", "UI.OPTIONS/UI.OPTIONS_button", options.ToggleOptionsWindow).gameObject;
         options.OptionsWindow = Obj("OptionsWindow", options.transform, false);
         Transform window = options.OptionsWindow.transform;
         Text(window, "OptionsTitle", "UI.OPTIONS/UI.OPTIONS_title");
-        options.BloodToggle = Add<Toggle>("BloodToggle", window);
-        options.ScreenShakeToggle = Add<Toggle>("ScreenShakeToggle", window);
-        options.TurnIndicatorsToggle = Add<Toggle>("TurnIndicatorsToggle", window);
-        options.SkipBattleIntroToggle = Add<Toggle>("SkipBattleIntroToggle", window);
+        options.BloodToggle = Toggle(window, "BloodToggle", options.ToggleBlood);
+        options.ScreenShakeToggle = Toggle(window, "ScreenShakeToggle", options.ToggleScreenShake);
+        options.TurnIndicatorsToggle = Toggle(window, "TurnIndicatorsToggle", options.ToggleTurnIndicators);
+        options.SkipBattleIntroToggle = Toggle(window, "SkipBattleIntroToggle", options.ToggleSkipBattleIntro);
+        Button(window, "TutorialButton", options.ToggleTutorialScreen);
+        Button(window, "CloseOptionsButton", options.ToggleOptionsWindow);
         options.TutorialScreen = Obj("TutorialScreen", options.transform, false);
         Text(options.TutorialScreen.transform, "TutorialText", "UI.TUTORIAL/UI.TUTORIAL_page1");
+        Button(options.TutorialScreen.transform, "CloseTutorialButton", options.ToggleTutorialScreen);
 
         Add<SteamAchievements>("SteamAchievements");
     }
@@ -99,27 +117,28 @@ static class MainMenuScene
         menu.HighestEndlessScoreText = Text(screen, "HighestEndlessScoreText", "");
         menu.HighestEndlessScoreText.gameObject.SetActive(false);
         menu.TeamName = Add<InputField>("TeamName", screen);
-        menu.EasyButton = LabeledButton(screen, "EasyButton", "UI.NEWGAME/UI.NEWGAME_relaxed");
-        menu.NormalButton = LabeledButton(screen, "NormalButton", "UI.NEWGAME/UI.NEWGAME_normal");
+        Button(screen, "RandomizeNameButton", menu.RandomizeName);
+        menu.EasyButton = LabeledButton(screen, "EasyButton", "UI.NEWGAME/UI.NEWGAME_relaxed", menu.ChooseEasy);
+        menu.NormalButton = LabeledButton(screen, "NormalButton", "UI.NEWGAME/UI.NEWGAME_normal", menu.ChooseNormal);
         menu.DifficultyDescription = Text(screen, "DifficultyDescription", "");
 
-        menu.EndlessModeToggle = Add<Toggle>("EndlessModeToggle", screen);
+        menu.EndlessModeToggle = Toggle(screen, "EndlessModeToggle", menu.PlayToggleSound);
         menu.EndlessModeToggle.gameObject.AddComponent<CanvasGroup>();
         menu.EndlessTooltippable = menu.EndlessModeToggle.gameObject.AddComponent<TooltippableGeneral>();
         menu.EndlessTooltippable.type = "UNLOCKABLE3";
 
-        menu.AdditionalGloryToggle = Add<Toggle>("AdditionalGloryToggle", screen);
+        menu.AdditionalGloryToggle = Toggle(screen, "AdditionalGloryToggle", menu.ToggleAdditionalGlory);
         menu.AdditionalGloryToggle.gameObject.AddComponent<CanvasGroup>();
         menu.AdditionalGloryTooltippable = menu.AdditionalGloryToggle.gameObject.AddComponent<TooltippableGeneral>();
         menu.AdditionalGloryTooltippable.type = "GAMEMODEADDITIONALGLORY";
         menu.AdditionalGlory = Obj("AdditionalGlory", screen, false);
         Transform glory = menu.AdditionalGlory.transform;
-        menu.GloryLeftButton = Add<Button>("GloryLeftButton", glory);
+        menu.GloryLeftButton = Button(glory, "GloryLeftButton", menu.ScrollDownGloryLevel);
         menu.GloryLevelNumber = Text(glory, "GloryLevelNumber", "");
-        menu.GloryRightButton = Add<Button>("GloryRightButton", glory);
+        menu.GloryRightButton = Button(glory, "GloryRightButton", menu.ScrollUpGloryLevel);
         menu.GloryLevelDescription = Text(glory, "GloryLevelDescription", "");
 
-        menu.ChallengesButton = LabeledButton(screen, "ChallengesButton", "UI.NEWGAME/UI.NEWGAME_challenges");
+        menu.ChallengesButton = LabeledButton(screen, "ChallengesButton", "UI.NEWGAME/UI.NEWGAME_challenges", menu.ToggleChallenges);
         menu.ChallengesButton.gameObject.AddComponent<CanvasGroup>();
         menu.ChallengesTooltippable = menu.ChallengesButton.gameObject.AddComponent<TooltippableGeneral>();
         menu.ChallengesTooltippable.type = "";
@@ -128,7 +147,7 @@ static class MainMenuScene
         GameObject[] trophies = new GameObject[8];
         for (int i = 0; i < 8; i++)
         {
-            toggles[i] = Add<Toggle>("Challenge" + (i + 1) + "Toggle", menu.ChallengesMenu.transform);
+            toggles[i] = Toggle(menu.ChallengesMenu.transform, "Challenge" + (i + 1) + "Toggle", menu.PlayToggleSound);
             trophies[i] = Obj("Challenge" + (i + 1) + "Trophy", toggles[i].transform, false);
         }
         menu.Challenge1Toggle = toggles[0]; menu.Challenge2Toggle = toggles[1]; menu.Challenge3Toggle = toggles[2]; menu.Challenge4Toggle = toggles[3];
@@ -136,7 +155,8 @@ static class MainMenuScene
         menu.Challenge1Trophy = trophies[0]; menu.Challenge2Trophy = trophies[1]; menu.Challenge3Trophy = trophies[2]; menu.Challenge4Trophy = trophies[3];
         menu.Challenge5Trophy = trophies[4]; menu.Challenge6Trophy = trophies[5]; menu.Challenge7Trophy = trophies[6]; menu.Challenge8Trophy = trophies[7];
 
-        menu.StartFightButton = LabeledButton(screen, "StartFightButton", "UI.NEWGAME/UI.NEWGAME_start").gameObject;
+        menu.StartFightButton = LabeledButton(screen, "StartFightButton", "UI.NEWGAME/UI.NEWGAME_start", menu.StartGame).gameObject;
+        Button(screen, "CloseNewGameButton", menu.CloseNewGameMenu);
     }
 
     // One hall-of-fame row (HallOfFameEntry) and the unit it instantiates per team member (HallOfFameUnit).
@@ -166,10 +186,18 @@ static class MainMenuScene
     }
 
     // A button with its label as a child text.
-    static Button LabeledButton(Transform parent, string name, string label)
+    static Button LabeledButton(Transform parent, string name, string label, UnityAction click)
     {
-        Button b = Add<Button>(name, parent);
+        Button b = Button(parent, name, click);
         Text(b.transform, name + "Label", label);
         return b;
+    }
+
+    // A toggle with the handler of its value change.
+    static Toggle Toggle(Transform parent, string name, UnityAction<bool> changed)
+    {
+        Toggle t = Add<Toggle>(name, parent);
+        t.onValueChanged.AddListener(changed);
+        return t;
     }
 }

@@ -1,6 +1,8 @@
 // Small helpers the scene builders share: scene objects, named children and prefabs.
 using StandIn;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 static class SceneKit
 {
@@ -17,6 +19,14 @@ static class SceneKit
     public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component
     {
         return Obj(name, parent, active).AddComponent<T>();
+    }
+
+    /// <summary>A button with the listener the scene's inspector would hold.</summary>
+    public static Button Button(Transform parent, string name, UnityAction click, bool active = true)
+    {
+        Button b = Add<Button>(name, parent, active);
+        b.onClick.AddListener(click);
+        return b;
     }
 
     /// <summary>The child at a path like "a/b/c" under root, made where missing.</summary>

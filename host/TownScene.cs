@@ -17,7 +17,6 @@
 using System.Reflection;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using static SceneKit;
 
@@ -320,11 +319,12 @@ static class TownScene
         town.ProgressionLevel3FightPanel = fights[2];
         town.ProgressionLevel4FightPanel = fights[3];
         town.ProgressionLevel5FightPanel = fights[4];
-        town.ProgressionL1Canvas = levels[0];
-        town.ProgressionL2Canvas = levels[1];
+        // TownManager lights ProgressionL5Canvas at level 1 and L1 at level 5: row n is L(6-n).
+        town.ProgressionL5Canvas = levels[0];
+        town.ProgressionL4Canvas = levels[1];
         town.ProgressionL3Canvas = levels[2];
-        town.ProgressionL4Canvas = levels[3];
-        town.ProgressionL5Canvas = levels[4];
+        town.ProgressionL2Canvas = levels[3];
+        town.ProgressionL1Canvas = levels[4];
         town.ProgressionTrophy = Add<Image>("ProgressionTrophy", town.ProgressionWindow);
         town.ProgressionTroplyGlow = Add<Image>("ProgressionTroplyGlow", town.ProgressionWindow, false);
         town.ProgressionEmptySlot = Prefab("ProgressionEmptySlot");
@@ -498,7 +498,7 @@ static class TownScene
         slot.ItemSlot = Add<Image>("ItemSlot", prefab.transform).transform;
         slot.Item = Add<ItemDetails>("Item", slot.ItemSlot);
         slot.Item.gameObject.AddComponent<Image>();
-        slot.BuyButton = Add<Button>("BuyButton", prefab.transform);
+        slot.BuyButton = Button(prefab.transform, "BuyButton", slot.BuyItem);
         slot.SaleIcon = Add<Image>("SaleIcon", prefab.transform, false).gameObject;
         slot.GoldIcon = Add<Image>("GoldIcon", prefab.transform).gameObject;
         slot.GoldCost = Text(prefab.transform, "GoldCost");
@@ -509,7 +509,7 @@ static class TownScene
     {
         GameObject prefab = Prefab("RecruitSlot");
         RecruitSlot slot = prefab.AddComponent<RecruitSlot>();
-        prefab.AddComponent<Button>();
+        prefab.AddComponent<Button>().onClick.AddListener(slot.ShowDetails);
         slot.PortraitBackground = Add<Image>("PortraitBackground", prefab.transform);
         slot.PortraitPicture = Add<Image>("PortraitPicture", prefab.transform);
         slot.PortraitBorders = Add<Image>("PortraitBorders", prefab.transform);
@@ -611,14 +611,6 @@ static class TownScene
     {
         text.gameObject.AddComponent<TooltippableGeneral>().type = type;
         return text;
-    }
-
-    // A button with the listener the scene's inspector would hold.
-    static Button Button(Transform parent, string name, UnityAction click, bool active = true)
-    {
-        Button b = Add<Button>(name, parent, active);
-        b.onClick.AddListener(click);
-        return b;
     }
 
     // Sets a serialized field (public or [SerializeField] private) by name.

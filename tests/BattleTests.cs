@@ -163,6 +163,10 @@ public class BattleTests
         int mp = Hero.ThisCharacter.CurrentMP;
         int hp = Enemy.ThisCharacter.CurrentHP;
 
+        // A right click cancels the targeting; the target is then picked with the mouse.
+        host.Do(Ref(button) + ".SkillButtonClicked");
+        host.Do("mouse 1");
+        Assert.False(SkillController.instance.TargetingIsActive);
         host.Do(Ref(button) + ".SkillButtonClicked");
         Assert.True(SkillController.instance.TargetingIsActive);
         Assert.Same(button, SkillController.instance.ActiveButton);
@@ -170,7 +174,7 @@ public class BattleTests
         host.Do("key D");
         Assert.Same(Enemy.gameObject, SkillController.instance.CurrentHighlightedTarget);
         Assert.True(Enemy.transform.Find("Selector2").gameObject.activeSelf);
-        host.Do("key Space");
+        host.Do("mouse 0 " + Ref(Enemy.transform.Find("Selector").GetComponent<SelectionDetector>()));
 
         Assert.False(SkillController.instance.TargetingIsActive);
         Assert.False(Enemy.transform.Find("Selector").gameObject.activeSelf);

@@ -37,10 +37,10 @@ static class Play
     // first-game message) -> Town.
     public static GameHost ToTown(GameHost host, params string[] newGameSettings)
     {
-        host.Do("MainMenuScript.OpenNewGameMenu");
+        host.Do("click NewGameButton");
         foreach (string command in newGameSettings) host.Do(command);
-        host.Do("MainMenuScript.StartGame");
-        if (Engine.ActiveScene != "Town") host.Do("MainMenuScript.CloseFirstGameMessage");
+        host.Do("click StartFightButton");
+        if (Engine.ActiveScene != "Town") host.Do("click FirstGameMessageOkButton");
         host.Do("wait 1");
         return host;
     }

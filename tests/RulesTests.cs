@@ -273,8 +273,8 @@ public class RulesTests
         // The bindings as a rebinding would leave them: up on Q, up-left on W.
         KeyBindingManager.keyDict[KeyAction.up] = KeyCode.Q;
         KeyBindingManager.keyDict[KeyAction.upleft] = KeyCode.W;
-        host.Do("MainMenuScript.OpenOptions");
-        host.Do("MainMenuScript.OpenOptions");
+        host.Do("click MenuOptionsButton");
+        host.Do("click MenuOptionsButton");
         // The next start is a new process: nothing bound until the preferences are loaded.
         KeyBindingManager.keyDict = new Dictionary<KeyAction, KeyCode>();
 

@@ -94,7 +94,7 @@ public class SaveAndEndTests
     [Fact]
     public void M3_AGameLeftInTownContinuesAtTheNextStartAsItWasSaved()
     {
-        GameHost host = NewGame(out string dir, null, "MainMenuScript.ChooseEasy", "set InputField.text \"Brass Knuckles\"");
+        GameHost host = NewGame(out string dir, null, "click EasyButton", "set InputField.text \"Brass Knuckles\"");
         Recruit(host, 0);
         Recruit(host, 1);
         host.Do("TownManager.OpenRecruitScreen");
@@ -118,7 +118,7 @@ public class SaveAndEndTests
         host = new GameHost(1, dir);
         host.Start();
         Assert.True(MainMenuScript.instance.ContinueGameButton.GetComponent<Button>().interactable);
-        host.Do("MainMenuScript.ContinueGame");
+        host.Do("click ContinueGameButton");
         host.Do("wait 3");
         Assert.Equal("Town", Engine.ActiveScene);
         Assert.False(SaveManager.instance.LoadActive);
@@ -139,7 +139,7 @@ public class SaveAndEndTests
 
     static List<HallOfFameEntry> HallOfFame(GameHost host)
     {
-        host.Do("MainMenuScript.ToggleHallOfFame");
+        host.Do("click HallOfFameButton");
         return MainMenuScript.instance.HallOfFameEntryParent.transform.Cast<Transform>().Select(t => t.GetComponent<HallOfFameEntry>()).ToList();
     }
 
@@ -152,20 +152,20 @@ public class SaveAndEndTests
     [Fact]
     public void Presets_TheNewGameChoicesAndTheGamesPlayedComeBackAtTheNextStart()
     {
-        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 3 }, "MainMenuScript.ChooseEasy", "set InputField.text \"Brass Knuckles\"", "set EndlessModeToggle.isOn true");
+        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 3 }, "click EasyButton", "set InputField.text \"Brass Knuckles\"", "click EndlessModeToggle");
         Assert.True(GlobalVariables.instance.EndlessModeActivated);
         host.Do("quit");
 
         host = new GameHost(1, dir);
         host.Start();
         MainMenuScript menu = MainMenuScript.instance;
-        host.Do("MainMenuScript.OpenNewGameMenu");
+        host.Do("click NewGameButton");
         Assert.Equal("Brass Knuckles", menu.TeamName.text);
         Assert.Equal(1, menu.DifficultySetting);
         Assert.False(menu.EasyButton.interactable);
         Assert.True(menu.EndlessModeToggle.isOn);
         // One game played: no first-game message this time.
-        host.Do("MainMenuScript.StartGame");
+        host.Do("click StartFightButton");
         Assert.False(menu.FirstGameMessage.activeSelf);
         Assert.Equal(2, ES3.Load<int>("GamesPlayed", "Profile.es3"));
     }
@@ -179,7 +179,7 @@ public class SaveAndEndTests
         };
         // Seven of the eight challenges done before on normal; the run plays the eighth (small team).
         foreach (string done in new[] { "DeadisDead", "Burlyenemies", "Longtournament", "NeedyEmperor", "Randomskills", "Nodeaths", "Nolosses" }) profile["ChallengeCompleted" + done] = true;
-        GameHost host = NewGame(out string dir, profile, "set InputField.text \"Brass Knuckles\"", "set AdditionalGloryToggle.isOn true", "MainMenuScript.ToggleAdditionalGlory true", "set Challenge6Toggle.isOn true");
+        GameHost host = NewGame(out string dir, profile, "set InputField.text \"Brass Knuckles\"", "click AdditionalGloryToggle", "click ChallengesButton", "click Challenge6Toggle");
         Assert.Equal((1, true), (GlobalVariables.instance.GloryLevel, GlobalVariables.instance.ChallengeSmallTeam));
         Recruit(host, 0);
         CharacterTemplate hero = Progress.Team[0];
@@ -223,12 +223,12 @@ public class SaveAndEndTests
         host = new GameHost(1, dir);
         host.Start();
         MainMenuScript menu = MainMenuScript.instance;
-        screen = host.Do("MainMenuScript.OpenNewGameMenu") + host.Do("screen");
+        screen = host.Do("click NewGameButton") + host.Do("screen");
         Assert.Contains("TotalWinsText: UI.NEWGAME/UI.NEWGAME_totalwins <color=white>3</color>", screen);
         Assert.True(menu.EndlessModeToggle.interactable);
         Assert.True(menu.Challenge6Trophy.activeSelf);
         Assert.Equal(1, menu.GloryLevel);
-        host.Do("MainMenuScript.ScrollUpGloryLevel");
+        host.Do("click GloryRightButton");
         Assert.Equal(2, menu.GloryLevel);
     }
 
@@ -236,7 +236,7 @@ public class SaveAndEndTests
     public void T12_LosingTooOftenEndsTheRunOnTheDefeatScreenWithoutAnEntry()
     {
         // The no-losses challenge allows one loss a level.
-        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "set Challenge8Toggle.isOn true");
+        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "click ChallengesButton", "click Challenge8Toggle");
         Recruit(host, 0);
         Fight(host, win: false);
 
@@ -260,7 +260,7 @@ public class SaveAndEndTests
     [Fact]
     public void T12_AnEndlessRunLostKeepsItsWinsAsTheEndlessRecord()
     {
-        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set InputField.text \"Brass Knuckles\"", "set EndlessModeToggle.isOn true");
+        GameHost host = NewGame(out string dir, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set InputField.text \"Brass Knuckles\"", "click EndlessModeToggle");
         Recruit(host, 0);
         CharacterTemplate hero = Progress.Team[0];
         Fight(host, win: true);
@@ -281,6 +281,6 @@ public class SaveAndEndTests
         Assert.Equal(new[] { "∞ 1 Brass Knuckles " + hero.Charname + " " + hero.Race }, HallOfFame(host).Select(Row));
         host = new GameHost(1, dir);
         host.Start();
-        Assert.Contains("HighestEndlessScoreText: UI.NEWGAME/UI.NEWGAME_endlessscore <color=white>1</color>", host.Do("MainMenuScript.OpenNewGameMenu") + host.Do("screen"));
+        Assert.Contains("HighestEndlessScoreText: UI.NEWGAME/UI.NEWGAME_endlessscore <color=white>1</color>", host.Do("click NewGameButton") + host.Do("screen"));
     }
 }

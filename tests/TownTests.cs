@@ -32,6 +32,7 @@ public class TownTests
         Assert.Single(Progress.EnemyTeam);
         Assert.False(string.IsNullOrEmpty(Progress.EnemyTeamName));
         Assert.Same(Town.ProgressionNextFight, Town.ProgressionLevel1FightPanel.GetChild(0).GetComponent<Image>().sprite);
+        Assert.Equal(1f, Town.ProgressionLevel1FightPanel.parent.GetComponent<CanvasGroup>().alpha);
         Assert.True(Town.FirstTimeRecruitText.activeSelf);
         string screen = Screen(host);
         Assert.Contains("GoldAmount: 300", screen);
@@ -81,7 +82,7 @@ public class TownTests
     [Fact]
     public void T1_EndlessModeShowsTheWinCounterInsteadOfTheChart()
     {
-        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "set EndlessModeToggle.isOn true");
+        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 3, ["GamesPlayed"] = 3 }, "click EndlessModeToggle");
 
         Assert.True(GlobalVariables.instance.EndlessModeActivated);
         Assert.False(Town.ProgressionWindow.gameObject.activeSelf);
@@ -328,7 +329,7 @@ public class TownTests
     [Fact]
     public void T8_TheLobbyShowsTheEnemyTeamAndTheEmperorsWishes()
     {
-        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "set Challenge2Toggle.isOn true");
+        GameHost host = InTown(out _, new Dictionary<string, object> { ["TotalGameWins"] = 1, ["GamesPlayed"] = 1 }, "click ChallengesButton", "click Challenge2Toggle");
         Assert.True(GlobalVariables.instance.ChallengeNeedyEmperor);
 
         host.Do("TownManager.OpenLobby");
@@ -350,9 +351,9 @@ public class TownTests
     public void T9_AFightNeedsATeamThenSavesAndGoesToTheArena()
     {
         GameHost host = Started(out string dir);
-        host.Do("MainMenuScript.OpenNewGameMenu");
-        host.Do("MainMenuScript.StartGame");
-        host.Do("MainMenuScript.CloseFirstGameMessage");
+        host.Do("click NewGameButton");
+        host.Do("click StartFightButton");
+        host.Do("click FirstGameMessageOkButton");
 
         host.Do("TownManager.StartFight");
         Assert.Equal("Town", Engine.ActiveScene);

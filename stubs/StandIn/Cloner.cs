@@ -2,7 +2,8 @@
 // with new components of the same types, and the fields Unity serializes are copied (public or
 // [SerializeField], not static/readonly/[NonSerialized]); references into the cloned tree point
 // at the clones, other references stay; lists/arrays are new; [Serializable] plain classes are
-// deep-copied. A ScriptableObject (or other asset) is cloned by the same field copy.
+// deep-copied; a UnityEvent listener bound to an object of the tree is bound to its clone. A
+// ScriptableObject (or other asset) is cloned by the same field copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,6 +73,7 @@ namespace StandIn
         {
             if (v == null || v is string || v.GetType().IsValueType) return v;
             if (v is UnityEngine.Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
+            if (v is Delegate d) return d.Target != null && map.TryGetValue(d.Target, out object to) ? Delegate.CreateDelegate(d.GetType(), to, d.Method) : d;
             if (v is Array a)
             {
                 Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
@@ -111,7 +113,7 @@ namespace StandIn
         static bool Serializable(Type t)
         {
             if (t.IsValueType || t == typeof(string)) return true;
-            if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return true;
+            if (typeof(UnityEngine.Object).IsAssignableFrom(t) || typeof(Delegate).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
             return t.IsClass && !t.IsAbstract && t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false);

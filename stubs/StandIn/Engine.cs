@@ -17,7 +17,8 @@
 //                              Call it after driving the game from outside a Tick (e.g. a click);
 //                              every Tick also starts and ends with it.
 //   Tick()                     one frame: Flush; Frame++, Time += DeltaTime; keys/mouse pressed since
-//                              the last Tick become "down"; Start for woken behaviours not yet started;
+//                              the last Tick become "down"; OnMouseOver (see MouseOver); Start for
+//                              woken behaviours not yet started;
 //                              Update for every active+enabled started behaviour; due coroutine steps;
 //                              Flush.
 //   Run(seconds)               round(seconds / DeltaTime) Ticks.
@@ -30,14 +31,20 @@
 //   Live<T>() / Live(Type)     live scene components of a type (inactive included), creation order.
 //   ScreenTexts()              (gameObject name, text) for every enabled TMP_Text / InputField with
 //                              non-empty text on an active-in-hierarchy scene object not faded out
-//                              (a CanvasGroup at alpha 0 on it or a parent), creation order.
+//                              (a CanvasGroup at alpha 0 on it or a parent), in the order the UI
+//                              draws: roots in creation order, each parent before its children,
+//                              children by sibling index.
 //   PressKey(KeyCode)          Input.GetKeyDown(key) is true during the next Tick only.
 //   PressMouse(int)            Input.GetMouseButtonDown(button) likewise. Input.mousePosition is settable.
+//   GameObject MouseOver       the object under the mouse (its collider assumed): while it is active,
+//                              each Tick calls OnMouseOver on its enabled behaviours once the input
+//                              is read, before Update.
 //   bool QuitRequested         set by Application.Quit().
 //   Components()               every live component, scene and assets, creation order (the host's
 //                              builder wrapper uses it to find what a build made).
 //   Reset()                    drops every object at once (assets included, no lifecycle calls), the
-//                              scene registry, a pending load, keys, coroutines, time and QuitRequested.
+//                              scene registry, a pending load, keys, MouseOver, coroutines, time and
+//                              QuitRequested.
 //   Report(Exception)          prints an exception as Unity's console does: "Type: message" and the
 //                              first stack line. Script methods, coroutine steps and UnityEvent.Invoke
 //                              listeners that throw are reported this way and the loop goes on.
@@ -57,6 +64,7 @@ namespace StandIn
         public static int Frame;
         public static bool QuitRequested;
         public static string ActiveScene = "";
+        public static GameObject MouseOver;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
@@ -132,27 +140,26 @@ namespace StandIn
             List<(string, string)> found = new List<(string, string)>();
             foreach (GameObject g in objects)
             {
-                if (!g.InScene || !g.activeInHierarchy || FadedOut(g.transform)) continue;
-                foreach (Component c in g.components)
-                {
-                    string text = c is TMPro.TMP_Text t && t.enabled ? t.text : c is UnityEngine.UI.InputField f && f.enabled ? f.text : null;
-                    if (!string.IsNullOrEmpty(text)) found.Add((g.name, text));
-                }
+                if (g.InScene && g.transform.parent == null) AddTexts(g, found);
             }
             return found;
         }
 
-        // A CanvasGroup at alpha 0 on the object or a parent hides it from the screen.
-        static bool FadedOut(Transform t)
+        // An active object's texts, then its children's by sibling index; a CanvasGroup at alpha 0
+        // hides the object and its children.
+        static void AddTexts(GameObject g, List<(string, string)> found)
         {
-            for (; t != null; t = t.parent)
+            if (!g.activeSelf) return;
+            foreach (Component c in g.components)
             {
-                foreach (Component c in t.gameObject.components)
-                {
-                    if (c is CanvasGroup group && group.alpha <= 0f) return true;
-                }
+                if (c is CanvasGroup group && group.alpha <= 0f) return;
             }
-            return false;
+            foreach (Component c in g.components)
+            {
+                string text = c is TMPro.TMP_Text t && t.enabled ? t.text : c is UnityEngine.UI.InputField f && f.enabled ? f.text : null;
+                if (!string.IsNullOrEmpty(text)) found.Add((g.name, text));
+            }
+            foreach (Transform child in g.transform.children) AddTexts(child.gameObject, found);
         }
 
         public static void Run(float seconds)
@@ -172,6 +179,13 @@ namespace StandIn
             mouseDown.Clear();
             mouseDown.UnionWith(mouseNext);
             mouseNext.Clear();
+            if (MouseOver != null && MouseOver.activeInHierarchy)
+            {
+                foreach (Component c in MouseOver.components.ToArray())
+                {
+                    if (c is MonoBehaviour mb && mb.onEnabled) Call(mb, "OnMouseOver");
+                }
+            }
 
             foreach (MonoBehaviour mb in Behaviours())
             {
@@ -256,6 +270,7 @@ namespace StandIn
             scenes.Clear();
             pendingLoad = null;
             suspended = false;
+            MouseOver = null;
             Time = 0;
             Frame = 0;
             QuitRequested = false;

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.UI: Graphic, Image, Selectable, Button, Toggle, InputField, Outline,
-// LayoutUtility. They hold their state; the host clicks a Button by calling onClick.Invoke().
+// LayoutUtility. They hold their state; the host clicks a Button by calling onClick.Invoke() and a
+// Toggle by flipping isOn.
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -21,6 +22,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
@@ -30,7 +32,25 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        [System.Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        [SerializeField] bool m_IsOn;
+
+        // As in Unity, a change of isOn (a click or code) raises onValueChanged.
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class InputField : Selectable
