@@ -51,7 +51,7 @@ public static class GameData
     static void Load()
     {
         if (assets != null) return;
-        assets = new Dictionary<string, UnityEngine.Object>();
+        assets = ES3.Assets; // ES3 saves these as references
         List<(UnityEngine.Object, JObject)> made = new List<(UnityEngine.Object, JObject)>();
         foreach ((string file, Type type) in AssetFiles)
         {

@@ -88,6 +88,15 @@ static class Play
         return Engine.Live<ItemDetails>().First(d => d.containeditem == item && d.GetComponent<DragHandlerItem>() != null);
     }
 
+    // A spellbook in the inventory used on the first hero through its tooltip's learn button.
+    public static string Teach(GameHost host, Spellbook book)
+    {
+        host.Do(Ref(Shown(book)) + ".OnPointerEnter");
+        host.Do("click LearnButton");
+        string output = host.Do("click UnitSelectionButton(Clone)");
+        return output + host.Do("screen");
+    }
+
     // The portrait of the team slot at index (0-based) in the town.
     public static DragHandlerCharacter Portrait(int index)
     {

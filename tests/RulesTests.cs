@@ -151,15 +151,6 @@ public class RulesTests
         Assert.Equal(new[] { hero }, Progress.DeadHeroes);
     }
 
-    // A spellbook in the inventory used on the first hero through its tooltip's learn button.
-    static string Teach(GameHost host, Spellbook book)
-    {
-        host.Do(Ref(Shown(book)) + ".OnPointerEnter");
-        host.Do("click LearnButton");
-        string output = host.Do("click UnitSelectionButton(Clone)");
-        return output + host.Do("screen");
-    }
-
     // Issue 3, skills (and T11's spellbook: the learn button, the unit chosen, LearnSpell): a learned
     // skill takes the first empty slot, forgetting empties one slot and leaves the others, and a
     // skill already known is refused with the book kept.

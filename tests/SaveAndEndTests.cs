@@ -101,7 +101,8 @@ public class SaveAndEndTests
         host.Do("drop " + Ref(Portrait(1)) + " RosterPanel");
         host.Do("TownManager.CloseRecruitScreen");
         Equipment gear = (Equipment)BuyCheapest(host, i => i is Equipment);
-        BuyCheapest(host, i => !(i is Equipment));
+        // A spellbook set to teach the first hero's own skill, kept in the inventory.
+        ((Spellbook)BuyCheapest(host, i => i is Spellbook)).TeachesSkill = Progress.Team[0].Skill1;
         host.Do("TownManager.OpenShop");
         NewEquipmentSlot slot = Engine.Live<NewEquipmentSlot>().Single(s => s.transform.parent == Town.H1EquipBar && s.equipSlot == gear.equipSlot);
         host.Do("drop " + Ref(Shown(gear).GetComponent<DragHandlerItem>()) + " " + Ref(slot));
@@ -126,9 +127,12 @@ public class SaveAndEndTests
         Assert.False(SaveManager.instance.LoadScreen.blocksRaycasts);
         Assert.Equal(saved, RunState());
         Assert.Equal(screen, host.Do("screen"));
+        // The hero's skill is the game's own again, so the book teaching it is refused.
+        CharacterTemplate hero = Progress.Team[0];
+        Assert.Same(DataTables.instance.ListOfSkills.Single(s => s.name == hero.Skill1.name), hero.Skill1);
+        Assert.Contains("ErrorMessageText: MESSAGE/MESSAGE_skillknown", Teach(host, InventoryManager.instance.InventoryList.OfType<Spellbook>().Single()));
 
         // The run goes on from there: the event is answered and the next fight starts with the team.
-        CharacterTemplate hero = Progress.Team[0];
         host.Do("EventController.ChooseChoice 1");
         host.Do("click LeaveButton");
         host.Do("TownManager.StartFight");

@@ -2,6 +2,9 @@
 // (key -> value) in the save folder, $GAME_SAVE_DIR or else ./save. Values are written with
 // Newtonsoft.Json the way Unity serializes: public and [SerializeField] fields (plus an Object's
 // name), no Component/GameObject members, $type for derived list elements, shared references kept.
+// As Easy Save's reference manager does, an object in ES3.Assets (the game's assets, which the host
+// puts there by name) is written as {"$ref": its name} and loaded back as that same object; any
+// other object, a copy of an asset included, is written by value.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,15 +18,20 @@ public static class ES3
 {
     const string DefaultFile = "Data.es3";
 
-    static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
+    /// <summary>The assets saved as references, by name.</summary>
+    public static readonly Dictionary<string, UnityEngine.Object> Assets = new Dictionary<string, UnityEngine.Object>();
+
+    // A new serializer (so new References) for each Save and Load.
+    static readonly JsonSerializerSettings settings = new JsonSerializerSettings
     {
         TypeNameHandling = TypeNameHandling.Auto,
         PreserveReferencesHandling = PreserveReferencesHandling.Objects,
         MetadataPropertyHandling = MetadataPropertyHandling.ReadAhead,
         ObjectCreationHandling = ObjectCreationHandling.Replace,
         ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-        ContractResolver = new UnityFieldsResolver()
-    });
+        ContractResolver = new UnityFieldsResolver(),
+        ReferenceResolverProvider = () => new References()
+    };
 
     static string PathOf(string filePath)
     {
@@ -46,7 +54,7 @@ public static class ES3
     {
         JObject file = Read(filePath);
         JTokenWriter writer = new JTokenWriter();
-        serializer.Serialize(writer, value, typeof(T));
+        JsonSerializer.Create(settings).Serialize(writer, value, typeof(T));
         file[key] = writer.Token;
         string path = PathOf(filePath);
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
@@ -62,7 +70,7 @@ public static class ES3
     {
         JToken token = Read(filePath)[key];
         if (token == null) throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + filePath + "\".");
-        return token.ToObject<T>(serializer);
+        return token.ToObject<T>(JsonSerializer.Create(settings));
     }
 
     public static T Load<T>(string key, T defaultValue)
@@ -88,6 +96,41 @@ public static class ES3
     public static void DeleteFile(string filePath)
     {
         if (FileExists(filePath)) File.Delete(PathOf(filePath));
+    }
+
+    // The "$id"/"$ref" names of shared objects: an asset's name for the very object in Assets (not a
+    // copy with its name), else a number counted from 1.
+    class References : IReferenceResolver
+    {
+        readonly Dictionary<object, string> ids = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
+        readonly Dictionary<string, object> objects = new Dictionary<string, object>();
+
+        static bool IsAsset(object value)
+        {
+            return value is UnityEngine.Object o && Assets.TryGetValue(o.name ?? "", out UnityEngine.Object asset) && ReferenceEquals(asset, o);
+        }
+
+        public bool IsReferenced(object context, object value)
+        {
+            return IsAsset(value) || ids.ContainsKey(value);
+        }
+
+        public string GetReference(object context, object value)
+        {
+            if (IsAsset(value)) return ((UnityEngine.Object)value).name;
+            if (!ids.TryGetValue(value, out string id)) ids.Add(value, id = (ids.Count + 1).ToString());
+            return id;
+        }
+
+        public void AddReference(object context, string reference, object value)
+        {
+            objects[reference] = value;
+        }
+
+        public object ResolveReference(object context, string reference)
+        {
+            return objects.TryGetValue(reference, out object value) ? value : Assets[reference];
+        }
     }
 
     // Public and [SerializeField] fields, and UnityEngine.Object.name; members holding a
