@@ -12,7 +12,6 @@ public class MapManager : MonoBehaviour
 
     public List<GameObject> Maps = new List<GameObject>();
     public List<Tilemap> CollideTilemaps = new List<Tilemap>();
-    public int ActiveMap;
 
     void Awake()
     {
@@ -30,7 +29,7 @@ public class MapManager : MonoBehaviour
     /// </summary>
     public void StartMap()
     {
-        ActiveMap = Random.Range(0, Maps.Count);
+        int ActiveMap = Random.Range(0, Maps.Count);
         for (int i = 0; i < Maps.Count; i++)
         {
             Maps[i].SetActive(i == ActiveMap);

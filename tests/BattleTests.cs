@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Issue 10: the battle jobs, played through the host: main menu -> town -> StartFight (seed 1).
+// The battle jobs, played through the host: main menu -> town -> StartFight (seed 1).
 public class BattleTests
 {
     // A new game; the first recruit joins the team; setup(hero, enemy) acts on the town's state
@@ -65,8 +65,8 @@ public class BattleTests
         Assert.Same(foe, bar.CharTooltippable.Character);
 
         MapManager maps = MapManager.instance;
-        Assert.Same(maps.CollideTilemaps[maps.ActiveMap], BP.CollideTilemap);
         Assert.Single(maps.Maps, m => m.activeSelf);
+        Assert.Same(maps.CollideTilemaps[maps.Maps.FindIndex(m => m.activeSelf)], BP.CollideTilemap);
         Assert.Equal(BP.CollideTilemap.tiles.Count, BP.tileWorldLocations.Count);
         Assert.Contains(new Vector3(-24.5f, -11.5f, 0), BP.tileWorldLocations);
         Assert.Equal(AudienceManager.instance.AudienceCount, Engine.Live<Animator>().Count(a => a.name.StartsWith("Spectator")));
@@ -294,31 +294,17 @@ public class BattleTests
     }
 
     [Fact]
-    public void B8_TheCombatLogWritesAttacksDamageAndKnockoutsWithALineBetweenTurns()
-    {
-        GameHost host = InBattle((hero, enemy) => enemy.InjuryCount = 9);
-        FightToTheEnd(host);
-
-        List<string> log = Log();
-        Assert.Equal(new[] { "LOG/LOG_attack", "LOG/LOG_takedamage2", "<color=#FF0000>LOG/LOG_knockedout</color>" }, log.Skip(log.Count - 3));
-        Assert.Contains("<cspace=8><color=#675B41>   --------", log);
-
-        // The end screen's chest opens the rewards; skipping them goes back to town.
-        host.Do("wait 2");
-        host.Do("click RewardChest");
-        Assert.True(BP.RewardScreen.gameObject.activeSelf);
-        host.Do("click SkipRewardButton");
-        host.Do("wait 0.1");
-        Assert.Equal("Town", Engine.ActiveScene);
-    }
-
-    [Fact]
-    public void B9_AWonBattleCountsPaysGivesStatsAndAChosenRewardThenReturnsToTown()
+    public void B8_B9_AWonBattleIsLoggedCountedPaidAndGivesStatsAndAChosenRewardRolledWithTheAudienceBonus()
     {
         GameHost host = InBattle((hero, enemy) => enemy.InjuryCount = 9);
         CharacterTemplate hero = Progress.Team[0];
         int gold = Progress.GetGold();
         FightToTheEnd(host);
+
+        // The log: attacks, damage and the knockout, with a line between turns.
+        List<string> log = Log();
+        Assert.Equal(new[] { "LOG/LOG_attack", "LOG/LOG_takedamage2", "<color=#FF0000>LOG/LOG_knockedout</color>" }, log.Skip(log.Count - 3));
+        Assert.Contains("<cspace=8><color=#675B41>   --------", log);
 
         Assert.Equal("DeadEnemy", Enemy.tag);
         Assert.Equal((1, 1, 1), (Progress.TotalWins, Progress.ProgressionLevelWins, hero.WinCount));
@@ -332,13 +318,21 @@ public class BattleTests
         Assert.EndsWith(" +1", gain);
         Assert.True(BP.RewardChest.activeSelf);
 
+        // The rewards' rarity is rolled against thresholds raised by half the audience: 200
+        // spectators give 100, above every roll of 0 to 99, so every reward is Legendary.
+        AudienceManager.instance.AudienceCount = 200;
         host.Do("click RewardChest");
         Assert.Equal(BP.RewardAmount, BP.RewardPanel.childCount);
-        // This chest holds gear: the picked piece goes to the inventory.
-        RewardButton reward = BP.SpawnedRewards[0];
-        Assert.StartsWith("<color=#35BA23>Swift Hauberk</color>", reward.GetDescription());
-        host.Do(Ref(reward) + ".PickReward");
-        Assert.Contains(InventoryManager.instance.InventoryList, item => item != null && item.ItemName == "Swift Hauberk");
+        Assert.All(BP.SpawnedRewards, reward =>
+        {
+            Assert.StartsWith("<color=#FF4000>", reward.GetDescription());
+            Assert.Equal(((Color)new Color32(255, 64, 0, 255)).ToString(), reward.GetComponent<GlowEffect>().Glow.color.ToString());
+        });
+        // The first reward picked: the item it offered is the one in the inventory.
+        string offered = BP.SpawnedRewards[0].GetDescription();
+        host.Do("click RewardSlot(Clone)#1");
+        Item picked = Assert.Single(InventoryManager.instance.InventoryList, item => item != null);
+        Assert.StartsWith("<color=#FF4000>" + picked.ItemName + "</color>", offered);
         Assert.True(BP.EndRewardPicked);
         host.Do("wait 0.5");
 

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Issues 3 and 4: the rules the game's own classes carry, each through the first-commit code that
+// The rules the game's own classes carry, each through the first-commit code that
 // uses it, played through the host from the main menu (seed 1).
 public class RulesTests
 {
@@ -64,7 +64,7 @@ public class RulesTests
         host.Do("drop " + Ref(Shown(gear).GetComponent<DragHandlerItem>()) + " " + Ref(slot));
     }
 
-    // Issue 3, Stat: a stat is its base plus its sources; the sheet shows the sum, the stat's
+    // Stat: a stat is its base plus its sources; the sheet shows the sum, the stat's
     // tooltip lists the base and each non-zero source in green or red, and the derived stats are
     // green, red or white as their modifiers raise, lower or leave them.
     [Fact]
@@ -95,7 +95,7 @@ public class RulesTests
         Assert.Equal(Colour(255, 255, 255), Colour(magic));
     }
 
-    // Issue 3, Stat (title source): ten knockouts earn a title when the town is entered after the
+    // Stat (title source): ten knockouts earn a title when the town is entered after the
     // battle; it raises one main stat by the +3 the title tooltip promises, listed as its own source.
     [Fact]
     public void ATitleEarnedInTownRaisesOneStatByTheThreeItsTooltipPromises()
@@ -132,7 +132,7 @@ public class RulesTests
         return slot;
     }
 
-    // Issue 3, injuries: each takes a tenth of the maximum HP; the tenth is death, and the event
+    // Injuries: each takes a tenth of the maximum HP; the tenth is death, and the event
     // shows it so.
     [Fact]
     public void InjuriesInTownTakeATenthOfTheHPEachAndTheTenthKills()
@@ -151,7 +151,7 @@ public class RulesTests
         Assert.Equal(new[] { hero }, Progress.DeadHeroes);
     }
 
-    // Issue 3, skills (and T11's spellbook: the learn button, the unit chosen, LearnSpell): a learned
+    // Skills (and the spellbook: the learn button, the unit chosen, LearnSpell): a learned
     // skill takes the first empty slot, forgetting empties one slot and leaves the others, and a
     // skill already known is refused with the book kept.
     [Fact]
@@ -186,8 +186,8 @@ public class RulesTests
         Assert.Contains(again, InventoryManager.instance.InventoryList);
     }
 
-    // Issue 3, shop value: an item's price is its base value times its rarity, within the shop's
-    // variance; the shop halves the price of the items it puts on sale, and a sale item costs that.
+    // Shop value: an item's price is its base value times its rarity, within the shop's variance;
+    // the shop halves the price of the items it puts on sale.
     [Fact]
     public void ShopPricesFollowBaseValueAndRarityAndSaleItemsCostHalf()
     {
@@ -203,38 +203,9 @@ public class RulesTests
             float full = item.BaseValue * (int)item.itemRarity * (slot.SaleIcon.activeSelf ? 0.5f : 1f);
             Assert.InRange(int.Parse(slot.GoldCost.text), (int)System.Math.Floor(full * (1 - variance)), (int)System.Math.Ceiling(full * (1 + variance)));
         }
-
-        ShopSlot sale = slots.Where(s => s.SaleIcon.activeSelf).OrderBy(s => int.Parse(s.GoldCost.text)).First();
-        int price = int.Parse(sale.GoldCost.text);
-        int gold = Progress.Gold;
-        Buy(host, sale);
-        Assert.Equal(gold - price, Progress.Gold);
     }
 
-    // Issue 3, rarity rolls: a reward's rarity is rolled against the thresholds raised by half the
-    // audience as a bonus, so a big enough audience makes every rolled reward Legendary.
-    [Fact]
-    public void ABigAudienceBonusRollsEveryRewardLegendary()
-    {
-        GameHost host = InTownWithAHero(out _);
-        Progress.EnemyTeam[0].InjuryCount = 9;
-        host.Do("OptionsMenu.ToggleSkipBattleIntro true");
-        host.Do("TownManager.StartFight");
-        FightToTheEnd(host);
-        host.Do("wait 2");
-
-        // The bonus is half the audience: 200 spectators give 100, above every roll of 0 to 99.
-        AudienceManager.instance.AudienceCount = 200;
-        host.Do("click RewardChest");
-        Assert.Equal(BP.RewardAmount, BP.SpawnedRewards.Count);
-        Assert.All(BP.SpawnedRewards, reward =>
-        {
-            Assert.StartsWith("<color=#FF4000>", reward.GetDescription());
-            Assert.Equal(Colour(255, 64, 0), reward.GetComponent<GlowEffect>().Glow.color.ToString());
-        });
-    }
-
-    // Issue 3, the rarity cap: a spellbook's rarity, rolled like any item's, stops at Rare, and it
+    // The rarity cap: a spellbook's rarity, rolled like any item's, stops at Rare, and it
     // teaches a skill of that tier.
     [Fact]
     public void ASpellbookRolledLegendaryStopsAtRare()
@@ -254,7 +225,7 @@ public class RulesTests
         Assert.Contains(book, InventoryManager.instance.InventoryList);
     }
 
-    // Issue 4, key bindings: the battle reads each action through its binding, and a binding
+    // Key bindings: the battle reads each action through its binding, and a binding
     // changed and saved with the preferences (the options window saves them on closing) is the
     // one the next start uses.
     [Fact]

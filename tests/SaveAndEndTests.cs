@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-// Issue 11: save and continue across two starts of the host, preferences and profile at the next
+// Save and continue across two starts of the host, preferences and profile at the next
 // start, and the end of a run (won or lost) with the profile and hall of fame it leaves.
 public class SaveAndEndTests
 {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-// Issue 9: the town jobs, played through the host from the main menu (seed 1).
+// The town jobs, played through the host from the main menu (seed 1).
 public class TownTests
 {
     static ShopSlot ShopSlotWith(System.Func<Item, bool> match)
@@ -524,18 +524,13 @@ public class TownTests
         Assert.False(UI.TooltipPerk.activeSelf);
     }
 
-    // Issue 7: the shipped data, as the Town scene loads it into DataTables.
+    // The shipped data, as the Town scene loads it into DataTables: every list it fills is emptied first.
     [Fact]
     public void DataTablesFillEveryTierFromTheShippedData()
     {
         GameHost host = InTown(out _);
         DataTables tables = DataTables.instance;
-        tables.ListOfSkillsLevel1.Clear();
-        tables.ListOfPerksLevel1.Clear();
-
-        host.Do("DataTables.CreateDataTables");
-
-        foreach (var list in new System.Collections.IList[]
+        System.Func<System.Collections.IList[]> lists = () => new System.Collections.IList[]
         {
             tables.ListOfSkillsLevel1, tables.ListOfSkillsLevel2, tables.ListOfSkillsLevel3,
             tables.ListOfPerksLevel1, tables.ListOfPerksLevel2, tables.ListOfPerksLevel3,
@@ -544,10 +539,12 @@ public class TownTests
             tables.ListOfAdjectives, tables.ListOfWeaponNames, tables.ListOfArmorNames, tables.ListOfAccessoryNames,
             tables.MinotaurNames, tables.WerewolfNames, tables.ElfNames, tables.DryadNames, tables.VampireNames, tables.DemonNames,
             tables.WizardNames, tables.WhispererNames, tables.GnomeNames, tables.TrollNames, tables.UndineNames, tables.LizardNames, tables.MiscNames,
-        })
-        {
-            Assert.NotEmpty(list);
-        }
+        };
+        foreach (var list in lists()) list.Clear();
+
+        host.Do("DataTables.CreateDataTables");
+
+        foreach (var list in lists()) Assert.NotEmpty(list);
         Assert.NotNull(tables.GetRandomEvent());
         Assert.Equal(1004, tables.GetSpecificSpecialEvent(1004).id);
         foreach (CharacterTemplate race in tables.ListOfRaces)

@@ -26,8 +26,6 @@
 //                              Find/FindGameObjectsWithTag/Live/ScreenTexts, kept across scene loads.
 //                              A GameObject SetParent under it leaves the scene too (parent it first,
 //                              then add components, so nothing wakes).
-//   MakeAsset(go)              moves a tree out of the scene (a prefab); meant for use inside a
-//                              scene builder, where nothing has woken yet.
 //   Live<T>() / Live(Type)     live scene components of a type (inactive included), creation order.
 //   ScreenTexts()              (gameObject name, text) for every enabled TMP_Text / InputField with
 //                              non-empty text on an active-in-hierarchy scene object not faded out
@@ -107,12 +105,6 @@ namespace StandIn
         public static GameObject NewAsset(string name)
         {
             return new GameObject(name, true);
-        }
-
-        public static void MakeAsset(GameObject go)
-        {
-            SetAsset(go, true);
-            go.transform.SetParent(null);
         }
 
         public static List<T> Live<T>()

@@ -16,10 +16,6 @@ namespace UnityEngine
         internal bool dontDestroy;
         internal Transform m_Transform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }

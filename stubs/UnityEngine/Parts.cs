@@ -1,36 +1,26 @@
 // Stands in for UnityEngine's built-in components: Animator, AudioSource, Renderer, SpriteRenderer,
-// CanvasGroup, Camera; and RectTransformUtility. They hold what the game sets (and record calls);
-// nothing is drawn or played.
-using System.Collections.Generic;
+// CanvasGroup, Camera; and RectTransformUtility. They hold what the game sets; nothing is drawn or
+// played.
 using StandIn;
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        // Recorded calls: triggers set (and not reset), last bools and ints.
-        public readonly List<string> triggers = new List<string>();
-        public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-
         public void SetTrigger(string name)
         {
-            if (!triggers.Contains(name)) triggers.Add(name);
         }
 
         public void ResetTrigger(string name)
         {
-            triggers.Remove(name);
         }
 
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
         }
 
         public void SetInteger(string name, int value)
         {
-            ints[name] = value;
         }
     }
 
@@ -38,10 +28,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         [SerializeField] private float m_Volume = 1;
-        // Recorded state.
-        public bool isPlaying;
-        public bool isPaused;
-        public AudioClip lastOneShot;
 
         public float volume
         {
@@ -51,29 +37,22 @@ namespace UnityEngine
 
         public void Play()
         {
-            isPlaying = true;
-            isPaused = false;
         }
 
         public void Pause()
         {
-            isPaused = true;
         }
 
         public void UnPause()
         {
-            isPaused = false;
         }
 
         public void Stop()
         {
-            isPlaying = false;
-            isPaused = false;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-            lastOneShot = clip;
         }
     }
 

@@ -16,10 +16,6 @@ namespace UnityEngine
         // Math.Round: halves go to the even neighbour, as in Unity.
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
-        public static int Min(int a, int b) { return a < b ? a : b; }
-
-        public static int Max(int a, int b) { return a > b ? a : b; }
-
         public static int Clamp(int value, int min, int max)
         {
             if (value < min) return min;

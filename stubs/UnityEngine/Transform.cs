@@ -21,7 +21,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return m_Parent; }
-            set { SetParent(value); }
         }
 
         public int childCount { get { return children.Count; } }
