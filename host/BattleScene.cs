@@ -142,9 +142,8 @@ static class BattleScene
 
     static Transform Arrow(Transform parent, string dir, UnityEngine.Events.UnityAction click)
     {
-        Button button = SceneKit.Add<Button>("ButtonArrow" + dir, parent);
+        Button button = SceneKit.Button(parent, "ButtonArrow" + dir, click);
         SceneKit.Add<Image>("Arrow", button.transform);
-        button.onClick.AddListener(click);
         return button.transform;
     }
 
