@@ -78,16 +78,14 @@ static class BattleScene
         bp.BonusGoldCanvas = Group("BonusGold", end);
         bp.BonusGoldCanvas.gameObject.SetActive(false);
         bp.BonusGoldText = SceneKit.Add<TextMeshProUGUI>("BonusGoldText", bp.BonusGoldCanvas.transform);
-        bp.RewardChest = SceneKit.Obj("RewardChest", end, false);
-        bp.RewardChest.AddComponent<Button>().onClick.AddListener(bp.CreateRewards);
-        bp.LossToTownButton = SceneKit.Add<Button>("LossToTownButton", end, false).transform;
-        bp.LossToTownButton.GetComponent<Button>().onClick.AddListener(bp.EndBattle);
+        bp.RewardChest = SceneKit.Button(end, "RewardChest", bp.CreateRewards, false).gameObject;
+        bp.LossToTownButton = SceneKit.Button(end, "LossToTownButton", bp.EndBattle, false).transform;
         bp.StatGainTextPrefab = SceneKit.Prefab("StatGainText");
         bp.StatGainTextPrefab.AddComponent<TextMeshProUGUI>();
 
         bp.RewardScreen = SceneKit.Obj("RewardScreen", canvas, false).transform;
         bp.RewardPanel = SceneKit.Obj("RewardPanel", bp.RewardScreen).transform;
-        SceneKit.Add<Button>("SkipRewardButton", bp.RewardScreen).onClick.AddListener(bp.SkipReward);
+        SceneKit.Button(bp.RewardScreen, "SkipRewardButton", bp.SkipReward);
         bp.RewardSlot = RewardSlotPrefab();
 
         // Combat log and floating texts
