@@ -1,11 +1,12 @@
 // Blank placeholders for what a scene builder and data/ left empty: missing art is a blank.
-// A serialized field of a game component (GameData.Fields: public or [SerializeField]) that is still null
+// A serialized field of a game component (Engine.SerializedFields: public or [SerializeField]) that is still null
 // and holds a GameObject, a Transform or an engine/UI component gets a new GameObject named after the
 // field, made a child of the component's own object (so it is kept, or cloned, with it) and holding
 // that component; a Sprite, AudioClip, Material or TMP_FontAsset field gets a blank asset named after
 // the field. The game's own component types, lists and other values are left alone.
 using System;
 using System.Reflection;
+using StandIn;
 using TMPro;
 using UnityEngine;
 
@@ -19,7 +20,7 @@ static class Blanks
     public static void Fill(Component c)
     {
         if (c == null || IsEngineType(c.GetType())) return;
-        foreach (FieldInfo f in GameData.Fields(c.GetType()))
+        foreach (FieldInfo f in Engine.SerializedFields(c.GetType()))
         {
             if (f.GetValue(c) as UnityEngine.Object || Array.IndexOf(StartEmpty, f.DeclaringType.Name + "." + f.Name) >= 0) continue;
             object blank = Blank(f.FieldType, f.Name, c.transform);

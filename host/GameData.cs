@@ -11,6 +11,7 @@ using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using StandIn;
 using TMPro;
 using UnityEngine;
 
@@ -36,7 +37,7 @@ public static class GameData
         {
             Populate(c, JObject.Parse(File.ReadAllText(json)));
         }
-        foreach (FieldInfo f in Fields(c.GetType()))
+        foreach (FieldInfo f in Engine.SerializedFields(c.GetType()))
         {
             string tsv = Path.Combine(Dir, f.Name + ".tsv");
             if (f.FieldType == typeof(TextAsset) && File.Exists(tsv))
@@ -77,7 +78,7 @@ public static class GameData
         foreach (JProperty p in values.Properties())
         {
             if (p.Name == "name") continue;
-            FieldInfo f = Array.Find(Fields(target.GetType()), x => x.Name == p.Name)
+            FieldInfo f = Array.Find(Engine.SerializedFields(target.GetType()), x => x.Name == p.Name)
                 ?? throw new MissingFieldException(target.GetType().Name, p.Name);
             f.SetValue(target, p.Value.ToObject(f.FieldType, Serializer));
         }
@@ -85,27 +86,10 @@ public static class GameData
 
     static void NoNullStrings(object target)
     {
-        foreach (FieldInfo f in Fields(target.GetType()))
+        foreach (FieldInfo f in Engine.SerializedFields(target.GetType()))
         {
             if (f.FieldType == typeof(string) && f.GetValue(target) == null) f.SetValue(target, "");
         }
-    }
-
-    // The fields Unity serializes: public or [SerializeField], on the type and its bases.
-    public static FieldInfo[] Fields(Type type)
-    {
-        List<FieldInfo> fields = new List<FieldInfo>();
-        for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                {
-                    fields.Add(f);
-                }
-            }
-        }
-        return fields.ToArray();
     }
 
     // An asset reference in the JSON: a loaded asset by name, or a blank art placeholder so named.

@@ -141,17 +141,9 @@ public static class ES3
         {
             List<MemberInfo> members = new List<MemberInfo>();
             if (typeof(UnityEngine.Object).IsAssignableFrom(objectType)) members.Add(typeof(UnityEngine.Object).GetProperty("name"));
-            List<Type> chain = new List<Type>();
-            for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType) chain.Insert(0, t);
-            foreach (Type t in chain)
+            foreach (FieldInfo f in StandIn.Engine.SerializedFields(objectType))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(UnityEngine.SerializeField), true)) continue;
-                    if (HoldsSceneObject(f.FieldType)) continue;
-                    members.Add(f);
-                }
+                if (!HoldsSceneObject(f.FieldType)) members.Add(f);
             }
             return members;
         }

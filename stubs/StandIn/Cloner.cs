@@ -95,17 +95,7 @@ namespace StandIn
         internal static FieldInfo[] Fields(Type type)
         {
             if (fieldCache.TryGetValue(type, out FieldInfo[] cached)) return cached;
-            List<FieldInfo> list = new List<FieldInfo>();
-            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-                    if (Serializable(f.FieldType)) list.Add(f);
-                }
-            }
-            cached = list.ToArray();
+            cached = Array.FindAll(Engine.SerializedFields(type), f => Serializable(f.FieldType));
             fieldCache[type] = cached;
             return cached;
         }

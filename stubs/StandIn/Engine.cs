@@ -38,6 +38,8 @@
 //                              each Tick calls OnMouseOver on its enabled behaviours once the input
 //                              is read, before Update.
 //   bool QuitRequested         set by Application.Quit().
+//   SerializedFields(Type)     the fields Unity serializes on a type and its bases (the type's own
+//                              first): public or [SerializeField], not readonly or [NonSerialized].
 //   Components()               every live component, scene and assets, creation order (the host's
 //                              builder wrapper uses it to find what a build made).
 //   Reset()                    drops every object at once (assets included, no lifecycle calls), the
@@ -237,6 +239,19 @@ namespace StandIn
                 suspended = false;
             }
             foreach (GameObject g in objects.ToArray()) WakeObject(g);
+        }
+
+        public static FieldInfo[] SerializedFields(Type type)
+        {
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))) fields.Add(f);
+                }
+            }
+            return fields.ToArray();
         }
 
         public static List<Component> Components()
