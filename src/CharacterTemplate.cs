@@ -244,17 +244,7 @@ public class CharacterTemplate : ScriptableObject
     /// </summary>
     public int RegainHP(int amount)
     {
-        int gained = amount;
-        if (CurrentHP + gained > HP.GetValue())
-        {
-            gained = HP.GetValue() - CurrentHP;
-        }
-        if (gained < 0)
-        {
-            gained = 0;
-        }
-        CurrentHP += gained;
-        return gained;
+        return Regain(ref CurrentHP, HP.GetValue(), amount);
     }
 
     /// <summary>
@@ -262,16 +252,22 @@ public class CharacterTemplate : ScriptableObject
     /// </summary>
     public int RegainMP(int amount)
     {
+        return Regain(ref CurrentMP, MP.GetValue(), amount);
+    }
+
+    // Raises current by amount up to max; returns the gain, never below 0.
+    static int Regain(ref int current, int max, int amount)
+    {
         int gained = amount;
-        if (CurrentMP + gained > MP.GetValue())
+        if (current + gained > max)
         {
-            gained = MP.GetValue() - CurrentMP;
+            gained = max - current;
         }
         if (gained < 0)
         {
             gained = 0;
         }
-        CurrentMP += gained;
+        current += gained;
         return gained;
     }
 
