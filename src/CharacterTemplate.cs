@@ -346,26 +346,7 @@ public class CharacterTemplate : ScriptableObject
     /// </summary>
     public string GetTooltip()
     {
-        string color = "#FFFFFF";
-        switch (characterRarity)
-        {
-            case Rarity.Common:
-                color = "#B0B0B0";
-                break;
-            case Rarity.Uncommon:
-                color = "#35BA23";
-                break;
-            case Rarity.Rare:
-                color = "#0077FF";
-                break;
-            case Rarity.Epic:
-                color = "#9400FF";
-                break;
-            case Rarity.Legendary:
-                color = "#FF4000";
-                break;
-        }
-        string tooltip = "<color=" + color + ">" + Charname + "</color>";
+        string tooltip = "<color=" + Item.RarityColor(characterRarity) + ">" + Charname + "</color>";
         if (Title != "")
         {
             tooltip += "\n<color=#F69696>" + LocalizationManager.GetTranslation("TITLE/TITLE_" + Title) + "</color>";

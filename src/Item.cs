@@ -85,7 +85,7 @@ public class Item : ScriptableObject
     /// </summary>
     public virtual string GetTooltip()
     {
-        return "<color=" + GetRarityColor() + ">" + ItemName + "</color>";
+        return "<color=" + RarityColor(itemRarity) + ">" + ItemName + "</color>";
     }
 
     /// <summary>
@@ -96,10 +96,10 @@ public class Item : ScriptableObject
         return false;
     }
 
-    // The same colour table as the character names in UIManager.
-    protected string GetRarityColor()
+    // The same colour table as the character names in UIManager; CharacterTemplate's tooltip uses it too.
+    public static string RarityColor(Rarity rarity)
     {
-        switch (itemRarity)
+        switch (rarity)
         {
             case Rarity.Common:
                 return "#B0B0B0";
