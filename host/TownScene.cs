@@ -92,6 +92,7 @@ static class TownScene
         BuildCharacterSheet(ui, canvas.transform);
 
         ui.Tooltip = Obj("Tooltip", canvas.transform, false);
+        ui.Tooltip.AddComponent<TooltipHelperScript>();
         ui.TooltipText = Text(ui.Tooltip.transform, "TooltipText");
         ui.TooltipNormalSkillLine = Text(ui.Tooltip.transform, "TooltipNormalSkillLine");
         ui.TooltipSkillLine = ui.TooltipNormalSkillLine.gameObject.AddComponent<TooltipSkillLine>();
@@ -100,6 +101,7 @@ static class TownScene
 
         ui.TooltipSpellbook = Obj("TooltipSpellbook", canvas.transform, false);
         Transform book = ui.TooltipSpellbook.transform;
+        ui.TooltipSpellbook.AddComponent<TooltipHelperScript>();
         ui.SpellbookTooltipText = Text(book, "SpellbookTooltipText");
         ui.TooltipSpellbookSkillLine = Text(book, "TooltipSpellbookSkillLine");
         ui.SpellbookSkillLine = ui.TooltipSpellbookSkillLine.gameObject.AddComponent<TooltipSkillLine>();

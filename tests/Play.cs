@@ -88,10 +88,14 @@ static class Play
         return Engine.Live<ItemDetails>().First(d => d.containeditem == item && d.GetComponent<DragHandlerItem>() != null);
     }
 
-    // A spellbook in the inventory used on the first hero through its tooltip's learn button.
+    // A spellbook in the inventory used on the first hero through its tooltip's learn button,
+    // the pointer moved from the book onto the tooltip.
     public static string Teach(GameHost host, Spellbook book)
     {
         host.Do(Ref(Shown(book)) + ".OnPointerEnter");
+        host.Do(Ref(Shown(book)) + ".OnPointerExit");
+        host.Do(Ref(UI.TooltipSpellbook.GetComponent<TooltipHelperScript>()) + ".OnPointerEnter");
+        host.Do("wait 0.5");
         host.Do("click LearnButton");
         string output = host.Do("click UnitSelectionButton(Clone)");
         return output + host.Do("screen");

@@ -439,6 +439,10 @@ public class TownTests
         Assert.Same(hero, UI.ActiveCharacter);
         Assert.Contains("CharacterName: <color=", Screen(host));
 
+        // The pointer moves from the portrait onto the sheet, which stays open while it is there.
+        host.Do(Ref(portrait) + ".OnPointerExit");
+        host.Do(Ref(UI.MouseOverCharTooltip) + ".OnPointerEnter");
+        host.Do("wait 0.5");
         host.Do("click SettingsButton");
         host.Do("click RenameButton");
         host.Do("set NewNameField.text Brutus");
@@ -453,6 +457,12 @@ public class TownTests
         Assert.Equal(skills - 1, hero.HowManySkills());
         Assert.Contains("SkillsText: TOOLTIP/TOOLTIP_character_skills " + (skills - 1) + " / 4", Screen(host));
 
+        host.Do(Ref(UI.MouseOverCharTooltip) + ".OnPointerExit");
+        host.Do("wait 0.5");
+        Assert.False(UI.CharTooltip.activeSelf);
+
+        host.Do(Ref(portrait) + ".OnPointerEnter");
+        host.Do("click SettingsButton");
         host.Do("click RetireButton");
         host.Do("click RetireConfirmButton");
         Assert.Equal(0, Progress.GetTeamSize());
