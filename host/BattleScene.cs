@@ -54,6 +54,10 @@ static class BattleScene
         bp.ChatText = SceneKit.Add<TextMeshProUGUI>("ChatText", bp.ChatWindow).transform;
         bp.ChatPortrait = SceneKit.Add<Image>("ChatPortrait", bp.ChatWindow).transform;
 
+        // Shown while the emperor's demand or desire is open; hovering it summarises both.
+        bp.DesireNotification = SceneKit.Obj("DesireNotification", canvas, false);
+        bp.DesireNotification.AddComponent<TooltippableGeneral>().type = "BATTLEINFO";
+
         // Intro screens start transparent.
         bp.StartScreenCanvas = Group("StartScreen", canvas);
         Transform start = bp.StartScreenCanvas.transform;
@@ -205,12 +209,14 @@ static class BattleScene
         return go;
     }
 
-    // SkillSlot/Button (Button, SkillButton)/Mask/SkillPicture, and the hidden cooldown timer.
+    // SkillSlot/Button (Button calling its SkillButton)/Mask/SkillPicture, and the hidden cooldown timer.
     static GameObject SkillSlotPrefab()
     {
         GameObject go = SceneKit.Prefab("SkillSlot");
-        Transform button = SceneKit.Add<Button>("Button", go.transform).transform;
+        Button click = SceneKit.Add<Button>("Button", go.transform);
+        Transform button = click.transform;
         SkillButton skill = button.gameObject.AddComponent<SkillButton>();
+        click.onClick.AddListener(skill.SkillButtonClicked);
         skill.SkillImage = SceneKit.Add<Image>("SkillPicture", SceneKit.Obj("Mask", button).transform);
         skill.CooldownTimer = SceneKit.Add<TextMeshProUGUI>("CooldownTimer", button, false);
         return go;

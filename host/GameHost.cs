@@ -140,9 +140,14 @@ public class GameHost
         else ((Button)control).onClick.Invoke();
     }
 
-    // As the event system drags one object onto another.
+    // As the event system drags one active object onto another.
     static void Drop(Component dragged, Component target)
     {
+        if (!dragged.gameObject.activeInHierarchy || !target.gameObject.activeInHierarchy)
+        {
+            Console.WriteLine("Cannot drop " + dragged.name + " on " + target.name + ": both must be active");
+            return;
+        }
         PointerEventData data = new PointerEventData { pointerDrag = dragged.gameObject, pointerEnter = target.gameObject };
         Handle<IBeginDragHandler>(dragged.gameObject, h => h.OnBeginDrag(data));
         Handle<IDropHandler>(target.gameObject, h => h.OnDrop(data));

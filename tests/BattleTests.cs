@@ -163,11 +163,14 @@ public class BattleTests
         int mp = Hero.ThisCharacter.CurrentMP;
         int hp = Enemy.ThisCharacter.CurrentHP;
 
-        // A right click cancels the targeting; the target is then picked with the mouse.
-        host.Do(Ref(button) + ".SkillButtonClicked");
+        // The skill's button is clicked; a right click cancels the targeting; the target is then
+        // picked with the mouse.
+        string click = "click Button#" + (Engine.Live<UnityEngine.UI.Button>().Where(b => b.name == "Button").ToList().IndexOf(button.GetComponent<UnityEngine.UI.Button>()) + 1);
+        host.Do(click);
+        Assert.True(SkillController.instance.TargetingIsActive);
         host.Do("mouse 1");
         Assert.False(SkillController.instance.TargetingIsActive);
-        host.Do(Ref(button) + ".SkillButtonClicked");
+        host.Do(click);
         Assert.True(SkillController.instance.TargetingIsActive);
         Assert.Same(button, SkillController.instance.ActiveButton);
         Assert.True(Enemy.transform.Find("Selector").gameObject.activeSelf);
@@ -275,6 +278,8 @@ public class BattleTests
         Assert.Equal("Completed", Progress.EmpDesire);
         Assert.Contains("CongratulationMessageText: Z.ADDITIONAL/Z.ADDITIONAL_desire_complete", host.Do("screen"));
         Assert.True(BP.DesireNotification.activeSelf);
+        host.Do(Ref(BP.DesireNotification.GetComponent<TooltippableGeneral>()) + ".OnPointerEnter");
+        Assert.Contains("DEMAND/DEMAND_Snail pace", UI.TooltipText.text);
 
         // More than one step in a turn breaks "Snail pace": the emperor speaks, then punishes.
         Arrow(host, "N");

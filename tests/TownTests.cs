@@ -265,7 +265,7 @@ public class TownTests
 
         DragHandlerCharacter bar = Engine.Live<DragHandlerCharacter>().Single(d => d.transform.parent == Town.RosterPanel);
         Assert.Same(second, bar.Character);
-        host.Do("drop " + Ref(bar) + " " + Ref(team[3]));
+        host.Do("drop " + Ref(bar) + " TeamSlot4");
         Assert.Same(second, Progress.Team[3]);
         Assert.Empty(RosterManager.instance.Roster);
         Assert.Same(EquipmentManager.instance.Hero4Equipment, second.CharacterEquipList);
@@ -286,9 +286,8 @@ public class TownTests
         host.Do("TownManager.OpenGuildhouse");
         Assert.True(Town.GuildHouseBackground.gameObject.activeSelf);
         DragHandlerCharacter portrait = Portrait(0);
-        DragHandlerCharacter seat = Trainer.instance.TrainBar.Find("PortraitPicture").GetComponent<DragHandlerCharacter>();
 
-        host.Do("drop " + Ref(portrait) + " " + Ref(seat));
+        host.Do("drop " + Ref(portrait) + " TrainBar");
         Assert.Same(hero, Trainer.instance.Character);
         Assert.Null(Progress.Team[0]);
         Assert.Contains("Name: " + hero.Charname, Screen(host));
