@@ -151,13 +151,13 @@ public class AIModule : MonoBehaviour
     //---------------------execution----------------------------------------
     public IEnumerator ThinkAction()
     {
-        AIOperating.Add(1);
         // Stops a second coroutine from running its own think cycle while one is still waiting.
         if (ThinkingStarted)
         {
             yield break;
         }
 
+        AIOperating.Add(1);
         ThinkingStarted = true;
         // Full moves means this is the unit's first action this turn, so the start delay applies
         // only once per turn.
@@ -181,6 +181,7 @@ public class AIModule : MonoBehaviour
         if (Unit.RemainingMoves <= 0)
         {
             Unit.CharacterState = EnemyBattler.CharacterStates.ENDTURN;
+            AIOperating.Remove(1);
             return;
         }
 
@@ -310,7 +311,7 @@ public class AIModule : MonoBehaviour
                 priority *= 1.15f;
             }
 
-            if (TargetPriority.ContainsKey(priority))
+            if (SkillPriorityList.ContainsKey(-priority))
             {
                 priority *= 1.001f;
             }

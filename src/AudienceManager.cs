@@ -183,8 +183,9 @@ public class AudienceManager : MonoBehaviour
         }
 
         // Cleared only after every StopCheer trigger has been sent, so a new cheer cannot start
-        // partway through.
+        // partway through; a cheer asked for meanwhile starts now.
         CheerStarted = false;
+        if (CheerLength > 0) StartCoroutine(Cheer(0));
 
     }
 }

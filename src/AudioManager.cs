@@ -616,12 +616,12 @@ public class AudioManager : MonoBehaviour
         // of 0 ends the loop at once and the track stays silent.
         while (MusicPlayer.volume < Musicvolume)
         {
-            // If a fade-out is already running, this fade-in stops and leaves the volume where it
-            // set it.
+            // A fade-out that is still running gives way to this fade-in on its next frame, so
+            // this fade-in waits for it instead of leaving the new track to its Stop.
             if (FadeOutStarted)
             {
-                FadeInStarted = false;
-                yield break;
+                yield return null;
+                continue;
             }
             // The last step can pass the target slightly, by up to one frame's deltaTime / 2.
             MusicPlayer.volume += (Time.deltaTime / 2);

@@ -251,10 +251,9 @@ public class DataTables : MonoBehaviour
                 {
                     TempEquipment = ListOfEquipment[Random.Range(0, ListOfEquipment.Count)];
                 }
-                // By operator precedence the right-hand group alone accepts a Balanced request,
-                // the exact type or Balanced gear. The ExactMatch clause therefore never rejects a
-                // piece that the other clause accepts.
-                if (ExactMatch == true && TempEquipment.EquipmentMainType == type || (type == classType.Balanced || type == TempEquipment.EquipmentMainType || TempEquipment.EquipmentMainType == classType.Balanced))
+                // An exact match takes only the type asked for. Otherwise a Balanced request, the
+                // exact type or Balanced gear is accepted.
+                if (ExactMatch == true && TempEquipment.EquipmentMainType == type || (ExactMatch == false && (type == classType.Balanced || type == TempEquipment.EquipmentMainType || TempEquipment.EquipmentMainType == classType.Balanced)))
                 {
                     break;
                 }

@@ -680,15 +680,16 @@ public class EnemyBattler : MonoBehaviour
         else
         {
             SkillController.instance.DeactivateTargeting();
-            StartCoroutine(Moving(NewPosition));
             RemainingMoves -= 1;
             MovesTaken += 1;
             if (MovesTaken == 15)
             {
                 Debug.Log("EB Debug: MovesTaken == 15");
             }
-            // WAIT stops input until the Moving coroutine sets BEFOREMOVE or ENDTURN.
+            // WAIT stops input until the Moving coroutine sets BEFOREMOVE or ENDTURN. It is set
+            // before the coroutine starts, which may arrive and set them within this call.
             CharacterState = EnemyBattler.CharacterStates.WAIT;
+            StartCoroutine(Moving(NewPosition));
             return true;
         }
     }

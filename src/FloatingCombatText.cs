@@ -41,9 +41,9 @@ public class FloatingCombatText : MonoBehaviour
 	public void NewFloatingText(string text, string category, Vector3 position)
 	{
 
-		// Dequeue throws when textPool is empty, and this method never puts the entry back in the
-		// queue.
+		// The entry goes back to the end of the queue, so once all are shown the oldest is reused.
 		FloatingTextEntry selectfirst = textPool.Dequeue();
+		textPool.Enqueue(selectfirst);
 
 		string color = "";
 		if (category == "damage")

@@ -22,7 +22,7 @@ public class FloatingTextEntry : MonoBehaviour
 
 	public void SetText(string text, string color)
 	{
-		message.SetText("<color=" + color + ">" + text + "</color>");
+		message.SetText("<color=#" + color + ">" + text + "</color>");
 	}
 
 	public IEnumerator ShowText(float speed)

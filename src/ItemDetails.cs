@@ -75,8 +75,8 @@ public class ItemDetails : MonoBehaviour, ITooltippable, IPointerEnterHandler, I
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        // An empty slot never opened a tooltip, so there is nothing to hide.
-        if (containeditem != null)
+        // Only a slot that opened a tooltip hides it, even if its item has gone since.
+        if (MouseOverThis)
         {
             UIManager.instance.HideTooltip();
             MouseOverThis = false;
@@ -87,7 +87,7 @@ public class ItemDetails : MonoBehaviour, ITooltippable, IPointerEnterHandler, I
     {
         // A slot destroyed while hovered gets no pointer-exit event, so its tooltip would
         // otherwise stay on screen.
-        if (MouseOverThis && containeditem != null)
+        if (MouseOverThis)
         {
             UIManager.instance.CloseAllTooltips(3);
         }

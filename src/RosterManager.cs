@@ -82,7 +82,7 @@ public class RosterManager : MonoBehaviour
 
     public void MoveToTeam(CharacterTemplate Character)
     {
-        if(ProgressManager.instance.IsThereRoomInTeam())
+        if(!ProgressManager.instance.IsThereRoomInTeam())
         {
             return;
         }

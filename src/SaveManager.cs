@@ -460,8 +460,7 @@ public class SaveManager : MonoBehaviour
                 return;
             }
             // Only recognised components reach this point. An invalid name returns above without
-            // counting. A component whose load throws also skips this decrement, so the load
-            // screen keeps waiting for it.
+            // counting. A component whose load throws is counted in the catch below instead.
             ComponentsStillLoading--;
             if (ComponentsStillLoading <= 0)
             {
@@ -472,6 +471,12 @@ public class SaveManager : MonoBehaviour
         catch (System.Exception e)
         {
             Debug.Log("EXCEPTION SaveManager:LoadComponent: " + e.StackTrace + " ||| MESSAGE: ||| " + e.Message);
+            // Counted as done, so the load screen does not wait forever for a load that failed.
+            ComponentsStillLoading--;
+            if (ComponentsStillLoading <= 0)
+            {
+                LoadActive = false;
+            }
         }
     }
 

@@ -630,7 +630,7 @@ public class TooltippableGeneral : MonoBehaviour, ITooltippable, IPointerEnterHa
                     break;
                 // The text produced here comes from GetDemandDescription, which matches names
                 // exactly. A name that does not appear in its switch gives an empty tooltip.
-                case "Mass aflictions":
+                case "Mass afflictions":
                     descr = GetDemandDescription(type);
                     break;
 

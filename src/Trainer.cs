@@ -254,7 +254,7 @@ public class Trainer : MonoBehaviour
 
     /// <summary>
     /// Returns the character to the team first, else to the roster; if neither has room the
-    /// reference is still dropped here.
+    /// character stays in the seat.
     /// </summary>
     public void RemoveCharacterFromSeat() {
 
@@ -264,6 +264,9 @@ public class Trainer : MonoBehaviour
 
         } else if (RosterManager.instance.IsThereRoom()) {
             RosterManager.instance.AddToRoster(Character);
+        } else {
+            UIManager.instance.ShowErrorMessage(LocalizationManager.GetTranslation("MESSAGE/MESSAGE_rosterfull"));
+            return;
         }
 
         Character = null;

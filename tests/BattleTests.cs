@@ -135,10 +135,15 @@ public class BattleTests
     {
         GameHost host = InBattle();
         HeroTurn(host);
+        // The town's music fades out as the fight starts; the battle's, begun meanwhile, plays on.
+        Assert.True(AudioManager.instance.MusicPlayer.isPlaying);
 
-        Arrow(host, "N");
+        // A long frame (0.1 s) takes the hero onto the square in the step's first frame.
+        Engine.DeltaTime = 0.1f;
+        try { Arrow(host, "N"); } finally { Engine.DeltaTime = 0.02f; }
         Assert.Equal(new Vector3(-24.5f, -8.5f, 0), Hero.transform.position);
         Assert.Equal((1, 1, "1"), (Hero.RemainingMoves, Hero.MovesTaken, BP.APCounter.text));
+        Assert.True(HeroMayAct());
         host.Do("key W");
         host.Do("wait 0.3");
         Assert.Equal(new Vector3(-24.5f, -7.5f, 0), Hero.transform.position);

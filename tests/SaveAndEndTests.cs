@@ -141,6 +141,29 @@ public class SaveAndEndTests
         Assert.Same(hero, BattleProcessor.instance.HerosInBattle[0].ThisCharacter);
     }
 
+    [Fact]
+    public void M3_ASaveThatLacksAKeyStillLiftsTheLoadScreen()
+    {
+        GameHost host = NewGame(out string dir, null);
+        Recruit(host, 0);
+        host.Do("TownManager.StartFight");
+        host.Do("quit");
+        // As a save written only without its full-save block would be.
+        string file = Path.Combine(dir, "Data.es3");
+        Newtonsoft.Json.Linq.JObject data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+        data.Remove("TotalWins");
+        File.WriteAllText(file, data.ToString());
+
+        host = new GameHost(1, dir);
+        host.Start();
+        host.Do("click ContinueGameButton");
+        host.Do("wait 3");
+        Assert.Equal("Town", Engine.ActiveScene);
+        Assert.False(SaveManager.instance.LoadActive);
+        Assert.Equal(0f, SaveManager.instance.LoadScreen.alpha);
+        Assert.False(SaveManager.instance.LoadScreen.blocksRaycasts);
+    }
+
     static List<HallOfFameEntry> HallOfFame(GameHost host)
     {
         host.Do("click HallOfFameButton");

@@ -319,6 +319,15 @@ public class TownTests
         Assert.True(hero.CalculateTrainingCost(1, 60) > Progress.Gold);
         Assert.False(Trainer.instance.TrainButton.interactable);
 
+        // With the team and the roster full, the hero stays in the seat and the player is told.
+        CharacterTemplate other = Town.RecruitableList[0];
+        for (int i = 0; i < Progress.Team.Count; i++) Progress.Team[i] = other;
+        RosterManager.instance.Roster.AddRange(Enumerable.Repeat(other, GlobalVariables.instance.RosterMaxSize));
+        host.Do("TownManager.CloseGuildhouse");
+        Assert.Same(hero, Trainer.instance.Character);
+        Assert.Contains("ErrorMessageText: MESSAGE/MESSAGE_rosterfull", Screen(host));
+        Progress.Team[0] = null;
+
         host.Do("TownManager.CloseGuildhouse");
         Assert.Null(Trainer.instance.Character);
         Assert.Same(hero, Progress.Team[0]);
@@ -341,6 +350,11 @@ public class TownTests
         Assert.Contains("EmperorDemand: DEMAND/DEMAND_" + Progress.EmpDemand, screen);
         Assert.Equal(Progress.EmpDemand, Town.EmperorDemandTooltip.type);
         Assert.Equal(Progress.EmpDesire, Town.EmperorDesireTooltip.type);
+        // An expansion wish, as a run saved with it holds it, has its description under the tooltip.
+        Progress.EmpDesire = "Mass afflictions";
+        host.Do("TownManager.RedrawEmperorDemands");
+        host.Do(Ref(Town.EmperorDesireTooltip) + ".OnPointerEnter");
+        Assert.Contains("DESIRE/DESIRE_Mass afflictions_desc", UI.TooltipText.text);
 
         host.Do("TownManager.CloseLobby");
         Assert.False(Town.LobbyBackground.gameObject.activeSelf);

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine's built-in components: Animator, AudioSource, Renderer, SpriteRenderer,
-// CanvasGroup, Camera; and RectTransformUtility. They hold what the game sets; nothing is drawn or
-// played.
+// CanvasGroup, Camera; and RectTransformUtility. They hold what the game sets (an AudioSource whether
+// it plays); nothing is drawn or played.
 using StandIn;
 
 namespace UnityEngine
@@ -35,20 +35,26 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp(value, 0f, 1f); }
         }
 
+        public bool isPlaying { get; private set; }
+
         public void Play()
         {
+            isPlaying = true;
         }
 
         public void Pause()
         {
+            isPlaying = false;
         }
 
         public void UnPause()
         {
+            isPlaying = true;
         }
 
         public void Stop()
         {
+            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)
