@@ -378,8 +378,7 @@ public class BattleProcessor : MonoBehaviour
                 UpdateTurnTracker(false);
                 // The acting unit is taken before the queue rotates, so TurnOrder[0] after
                 // rotation is already the next unit. UpdateTurnTracker relies on this.
-                EnemyBattler TurnTaker = TurnOrder[0];
-                CurrentCharacter = TurnTaker;
+                CurrentCharacter = TurnOrder[0];
                 // Hands control to the unit; the state then waits until the unit's own logic sets
                 // TURNEND.
                 CurrentCharacter.CharacterState = EnemyBattler.CharacterStates.STARTTURN;
@@ -666,7 +665,7 @@ public class BattleProcessor : MonoBehaviour
 
         //If attack will go through
         bool send = true;
-        bool pf = false;
+        bool forceAnimation = false;
 
         //Just to be safe
         if (Mathf.CeilToInt(EnemyBattlerAttackerCharacter.transform.position.x) - 0.5f != EnemyBattlerAttackerCharacter.transform.position.x || Mathf.CeilToInt(EnemyBattlerAttackerCharacter.transform.position.y) - 0.5f != EnemyBattlerAttackerCharacter.transform.position.y)
@@ -702,7 +701,7 @@ public class BattleProcessor : MonoBehaviour
         string DestroyMPAnimation = "";
 
         // Each case sets the base damage and its side effects. send = false makes the TakeDamage
-        // call below apply no hit, and pf is passed through to TakeDamage unchanged.
+        // call below apply no hit, and forceAnimation is passed through to TakeDamage unchanged.
         switch (Attack.Skill)
         {
             // Every stat-based case doubles damage in phase 2, the crit follow-up.
@@ -910,7 +909,7 @@ public class BattleProcessor : MonoBehaviour
                 EnemyBattlerTargetCharacter.CharacterBattleBar.UpdateBar();
 
                 newDmg = 0;
-                pf = true;
+                forceAnimation = true;
 
                 break;
             case SkillType.MagicSelfBuff:
@@ -1186,7 +1185,7 @@ public class BattleProcessor : MonoBehaviour
             case SkillType.DebuffAll:
                 newDmg = 0;
                 send = false;
-                pf = true;
+                forceAnimation = true;
                 break;
             case SkillType.RandomBuffAll:
                 newDmg = 0;
@@ -1209,7 +1208,7 @@ public class BattleProcessor : MonoBehaviour
                 EnemyBattlerTargetCharacter.CharacterBattleBar.RecheckBuffs();
                 Attack.DamageType = DamageType.piercing;
                 newDmg = tempDmgDraintemp * Attack.SkillNumberVariable;
-                pf = true;
+                forceAnimation = true;
                 break;
             case SkillType.BurnBuffsAll:
                 AudioManager.instance.AudioEffect(Attack.HitSFX);
@@ -1246,7 +1245,7 @@ public class BattleProcessor : MonoBehaviour
                 CombatLog.instance.WriteLog("<color=red>" + TempMessage + "</color>");
 
                 send = false;
-                pf = true;
+                forceAnimation = true;
                 break;
             case SkillType.DoubleBuffsAll:
                 AudioManager.instance.AudioEffect(Attack.HitSFX);
@@ -1438,7 +1437,7 @@ public class BattleProcessor : MonoBehaviour
         // HP is read before and after the hit, so the follow-up effects use the HP actually lost,
         // not the rolled damage.
         int TargetHpBeforeHit = EnemyBattlerTargetCharacter.ThisCharacter.CurrentHP;
-        if (EnemyBattlerTargetCharacter.TakeDamage(newDmg, Attack.DamageType, send, Attack.HitAnimation, Attack.HitSFX, pf))
+        if (EnemyBattlerTargetCharacter.TakeDamage(newDmg, Attack.DamageType, send, Attack.HitAnimation, Attack.HitSFX, forceAnimation))
         {
             // The first landed hit of the battle shows a notification, if that option is on.
             // FirstBlood also suppresses the round 5 warning.
@@ -1457,7 +1456,7 @@ public class BattleProcessor : MonoBehaviour
             {
                 // "Devastating blow" requires a single hit on an AI unit that removes at least its
                 // full maximum HP.
-                if ((bool)EnemyBattlerTargetCharacter.AI && HpDifference >= EnemyBattlerTargetCharacter.ThisCharacter.HP.GetValue())
+                if (EnemyBattlerTargetCharacter.AI && HpDifference >= EnemyBattlerTargetCharacter.ThisCharacter.HP.GetValue())
                 {
                     CompleteDesire();
                 }
@@ -1682,7 +1681,7 @@ public class BattleProcessor : MonoBehaviour
         //When attack is finished, check to see if MP is less than 20%. If player, report it.
         if (ProgressManager.instance.EmpDemand == "High spirits")
         {
-            if(!(bool)EnemyBattlerAttackerCharacter.AI)
+            if(!EnemyBattlerAttackerCharacter.AI)
             {
                 if(CharacterAttacker.CurrentMP < CharacterAttacker.MP.GetValue()/5f)
                 {
@@ -1958,7 +1957,7 @@ public class BattleProcessor : MonoBehaviour
     {
         string TempMessage = "";
         int dodge = Char.ThisCharacter.DodgeChance.GetValue();
-        if (!(bool)Char.AI && dodge > 0)
+        if (!Char.AI && dodge > 0)
         {
             dodge += 5;
         }
@@ -2085,12 +2084,12 @@ public class BattleProcessor : MonoBehaviour
     {
         EnemyTeamNamePanel.SetText(ProgressManager.instance.EnemyTeamName);
         HeroTeamNamePanel.SetText(ProgressManager.instance.HeroTeamName);
-        int YPos = 0;
+        int Column = 0;
         foreach (CharacterTemplate HT in ProgressManager.instance.Team)
         {
             if (HT != null)
             {
-                NewCharacter = Instantiate(Characterprefab, new Vector3(-24.5f + YPos, -9.5f, 0), Quaternion.identity);
+                NewCharacter = Instantiate(Characterprefab, new Vector3(-24.5f + Column, -9.5f, 0), Quaternion.identity);
                 NewCharacter.tag = "Hero";
                 NewCharacter.GetComponent<EnemyBattler>().ThisCharacter = HT;
                 NewCharacter.GetComponent<EnemyBattler>().Controller = EnemyBattler.UnitController.Player;
@@ -2108,13 +2107,13 @@ public class BattleProcessor : MonoBehaviour
                 HT.CurrentMP = Mathf.Clamp(HT.MP.GetValue(), 0, int.MaxValue);
                 NewCharacter.GetComponent<EnemyBattler>().UpdateBar();
             }
-            YPos++;
+            Column++;
         }
 
-        YPos = 0;
+        Column = 0;
         foreach (CharacterTemplate ET in ProgressManager.instance.EnemyTeam)
         {
-                NewCharacter = Instantiate(Characterprefab, new Vector3(-24.5f + YPos, -0.5f, 0), Quaternion.identity);
+                NewCharacter = Instantiate(Characterprefab, new Vector3(-24.5f + Column, -0.5f, 0), Quaternion.identity);
                 NewCharacter.tag = "Enemy";
                 NewCharacter.GetComponent<EnemyBattler>().ThisCharacter = ET;
                 NewCharacter.GetComponent<EnemyBattler>().Controller = EnemyBattler.UnitController.AI;
@@ -2130,7 +2129,7 @@ public class BattleProcessor : MonoBehaviour
                     MakeThisCharacterBoss(NewCharacter.GetComponent<SpriteRenderer>());
                 }
                 CreateBars(ET);
-                YPos++;
+                Column++;
                 ET.CurrentHP = Mathf.RoundToInt(((10 - ET.InjuryCount) / 10f) * ET.HP.GetValue());
                 ET.CurrentMP = Mathf.Clamp(ET.MP.GetValue(), 0, int.MaxValue);
                 NewCharacter.GetComponent<EnemyBattler>().UpdateBar();
@@ -2146,42 +2145,42 @@ public class BattleProcessor : MonoBehaviour
     private void CreateBars(CharacterTemplate TeamMember)
     {
         GameObject NewBar = Instantiate(CharacterBattleBarprefab);
-        EnemyBattler Temp = NewCharacter.GetComponent<EnemyBattler>();
-        TeamMember.BattleUnit = Temp;
-        Temp.CharacterBattleBar = NewBar.GetComponent<BattleCharacterBar>();
-        Temp.CharacterBattleBar.CharacterController = Temp;
-        Temp.CharacterBattleBar.Character = TeamMember;
-        Temp.CharacterBattleBar.CharTooltippable.Character = Temp.ThisCharacter;
+        EnemyBattler Battler = NewCharacter.GetComponent<EnemyBattler>();
+        TeamMember.BattleUnit = Battler;
+        Battler.CharacterBattleBar = NewBar.GetComponent<BattleCharacterBar>();
+        Battler.CharacterBattleBar.CharacterController = Battler;
+        Battler.CharacterBattleBar.Character = TeamMember;
+        Battler.CharacterBattleBar.CharTooltippable.Character = Battler.ThisCharacter;
         switch (TeamMember.characterRarity)
         {
             case Rarity.Legendary:
-                Temp.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderLegendary;
+                Battler.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderLegendary;
                 break;
             case Rarity.Epic:
-                Temp.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderEpic;
+                Battler.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderEpic;
                 break;
             case Rarity.Rare:
-                Temp.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderRare;
+                Battler.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderRare;
                 break;
             case Rarity.Uncommon:
-                Temp.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderUncommon;
+                Battler.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderUncommon;
                 break;
             case Rarity.Common:
-                Temp.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderCommon;
+                Battler.CharacterBattleBar.PortraitBorder.sprite = UIManager.instance.BorderCommon;
                 break;
             default:
                 break;
         }
-        Temp.Animator.SetInteger("Race", (int)TeamMember.Race);
+        Battler.Animator.SetInteger("Race", (int)TeamMember.Race);
 
         NewBar.name = TeamMember.Charname + "Bar";
-        Temp.CharacterBattleBar.CharacterName.text = TeamMember.Charname;
-        Temp.CharacterBattleBar.Portrait.sprite = TeamMember.Portrait;
+        Battler.CharacterBattleBar.CharacterName.text = TeamMember.Charname;
+        Battler.CharacterBattleBar.Portrait.sprite = TeamMember.Portrait;
         if (NewCharacter.tag == "Enemy")
         {
             NewBar.transform.SetParent(EnemyPanel, false);
             NewBar.transform.Find("Background").GetComponent<Image>().color = new Color32(215, 84, 84, 255);
-            Temp.transform.Find("TeamIndicator").gameObject.GetComponent<SpriteRenderer>().color = new Color32(255, 0, 0, 230);
+            Battler.transform.Find("TeamIndicator").gameObject.GetComponent<SpriteRenderer>().color = new Color32(255, 0, 0, 230);
         }
         else
         {
@@ -2190,7 +2189,7 @@ public class BattleProcessor : MonoBehaviour
             // side.
             NewBar.transform.Find("PortraitPicture").transform.localScale += new Vector3(-2f, 0, 0);
             NewBar.transform.Find("Background").GetComponent<Image>().color = new Color32(108, 226, 108, 255);
-            Temp.transform.Find("TeamIndicator").gameObject.GetComponent<SpriteRenderer>().color = new Color32(0, 200, 0, 230);
+            Battler.transform.Find("TeamIndicator").gameObject.GetComponent<SpriteRenderer>().color = new Color32(0, 200, 0, 230);
         }
     }
 
@@ -2840,22 +2839,22 @@ public class BattleProcessor : MonoBehaviour
             CurrentCharacter.CharacterState = EnemyBattler.CharacterStates.WAIT;
         }
 
-        int FinalWinCount = 0;
-        EnemyBattler TempUnit = null;
+        int StandingHeroCount = 0;
+        EnemyBattler StandingHero = null;
 
         foreach (EnemyBattler HIB in HerosInBattle)
         {
             HIB.RemoveAllBuffs();
             if (HIB.tag == "Hero")
             {
-                FinalWinCount++;
-                TempUnit = HIB;
+                StandingHeroCount++;
+                StandingHero = HIB;
             }
         }
         // The single-survivor achievement needs exactly one standing hero left at 1 HP.
-        if (FinalWinCount == 1 && TempUnit != null && TempUnit.ThisCharacter != null)
+        if (StandingHeroCount == 1 && StandingHero != null && StandingHero.ThisCharacter != null)
         {
-            if(TempUnit.ThisCharacter.CurrentHP == 1)
+            if(StandingHero.ThisCharacter.CurrentHP == 1)
             SteamAchievements.instance.UnlockSteamAchievement("ACH_1unit1hpWin");
         }
 
@@ -3016,21 +3015,21 @@ public class BattleProcessor : MonoBehaviour
 
                         CharacterTemplate TempChar = HIB.ThisCharacter;
 
-                        GameObject TempButton = Instantiate(StatGainTextPrefab);
+                        GameObject TextLine = Instantiate(StatGainTextPrefab);
 
                         string mystat;
                         if (Hassavant)
                         {
                             mystat = TempChar.GainRandomStat(2, 9);
-                            TempButton.GetComponent<TextMeshProUGUI>().SetText(TempChar.Charname + " " + mystat + " +2");
+                            TextLine.GetComponent<TextMeshProUGUI>().SetText(TempChar.Charname + " " + mystat + " +2");
                         }
                         else
                         {
                             mystat = TempChar.GainRandomStat(1, 9);
-                            TempButton.GetComponent<TextMeshProUGUI>().SetText(TempChar.Charname + " " + mystat + " +1");
+                            TextLine.GetComponent<TextMeshProUGUI>().SetText(TempChar.Charname + " " + mystat + " +1");
                         }
 
-                        TempButton.transform.SetParent(SkillGainPanel, false);
+                        TextLine.transform.SetParent(SkillGainPanel, false);
                         TempChar.UpdateSecondaryStats();
                     }
                 }
@@ -3064,13 +3063,13 @@ public class BattleProcessor : MonoBehaviour
         //Show perma deaths
         foreach (CharacterTemplate CT in HerosThatDiedThisBattle)
         {
-            GameObject TempButton = Instantiate(StatGainTextPrefab);
+            GameObject TextLine = Instantiate(StatGainTextPrefab);
             TempHeroName = LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_punishdead");
             TempHeroName = TempHeroName.Replace("<CHAR>", CT.Charname);
 
-            TempButton.GetComponent<TextMeshProUGUI>().SetText(TempHeroName);
-            TempButton.GetComponent<TextMeshProUGUI>().color = new Color32(255, 0, 0, 255);
-            TempButton.transform.SetParent(SkillGainPanel, false);
+            TextLine.GetComponent<TextMeshProUGUI>().SetText(TempHeroName);
+            TextLine.GetComponent<TextMeshProUGUI>().color = new Color32(255, 0, 0, 255);
+            TextLine.transform.SetParent(SkillGainPanel, false);
         }
 
         StartCoroutine(FadeInEndStatPanel());
@@ -3584,20 +3583,20 @@ public class BattleProcessor : MonoBehaviour
     /// </summary>
     public void UpdateTurnTracker(bool midturn)
     {
-        int temporder = 1;
+        int NextIndex = 1;
         if(midturn)
         {
-            temporder = 0;
+            NextIndex = 0;
         }
 
-        string TurnColor = "#64E632";
+        string NameColor = "#64E632";
 
-        if(TurnOrder[temporder].ThisCharacter.AIChar)
+        if(TurnOrder[NextIndex].ThisCharacter.AIChar)
         {
-            TurnColor = "#FF4040";
+            NameColor = "#FF4040";
         }
 
-        TurnTracker.SetText($"<color={ TurnColor }>{TurnOrder[temporder].ThisCharacter.Charname}</color>");
+        TurnTracker.SetText($"<color={ NameColor }>{TurnOrder[NextIndex].ThisCharacter.Charname}</color>");
     }
 
     public void ActivateKeyboardListener()
