@@ -539,13 +539,13 @@ public class EnemyBattler : MonoBehaviour
             }
         }
         // A copy is stored so duration changes on this unit never affect the shared Buff asset.
-        Buff buff2 = Instantiate(buff);
-        Buffs.Add(buff2);
-        CharacterBattleBar.AddBuffIcon(buff2);
-        BuffOnApplyActions(buff2);
+        Buff buffCopy = Instantiate(buff);
+        Buffs.Add(buffCopy);
+        CharacterBattleBar.AddBuffIcon(buffCopy);
+        BuffOnApplyActions(buffCopy);
         if (buff.Activation == Buff.ActivationType.OnApply)
         {
-            ActivateBuff(buff2);
+            ActivateBuff(buffCopy);
         }
         if (ProgressManager.instance.EmpDemand == "Honest fight" && AI && !buff.IsItBuff && !ApplierIsAI)
         {

@@ -634,11 +634,11 @@ public class MainMenuScript : MonoBehaviour
             foreach(var entry in HighScoreSaveList)
             {
                 HOFEntries.Add(CreateHallOfFameEntry(entry, false));
-                int temp = 0;
+                int score = 0;
                 // The score is the first element of each list. A value that does not parse counts
                 // as 0 for ordering but is still shown as the raw text.
-                int.TryParse(entry[0], out temp);
-                Scores.Add(temp);
+                int.TryParse(entry[0], out score);
+                Scores.Add(score);
             }
             
             //Reorder with Medium -- Easy -- Challenge
@@ -722,7 +722,7 @@ public class MainMenuScript : MonoBehaviour
     /// </summary>
     public HallOfFameEntry CreateHallOfFameEntry(List<string> list, bool Endless)
     {
-        GameObject hofEntry = Instantiate(HallOfFameEntryPrefab) as GameObject;
+        GameObject hofEntry = Instantiate(HallOfFameEntryPrefab);
         // worldPositionStays is false, so the entry takes the parent's layout instead of keeping
         // its prefab world position.
         hofEntry.transform.SetParent(HallOfFameEntryParent.transform, false);
@@ -740,7 +740,7 @@ public class MainMenuScript : MonoBehaviour
         int halfCount = (list.Count - 2) / 2;
         for (int i = 0; i < halfCount; i++)
         {
-            GameObject hofUnit = Instantiate(hofSave.HallOfFameUnityPrefab) as GameObject;
+            GameObject hofUnit = Instantiate(hofSave.HallOfFameUnityPrefab);
             hofUnit.transform.SetParent(hofSave.UnitPanel.transform, false);
             hofSave.SetCharDetails(list[i * 2 + 2], list[i * 2 + 3], hofUnit.GetComponent<HallOfFameUnit>());
             

@@ -601,31 +601,31 @@ public class UIManager : MonoBehaviour
         StatDictionary.Add(hp, Character.HP);
         StatDictionary.Add(debuffresistance, Character.DebuffResistance);
 
-        foreach (KeyValuePair<TextMeshProUGUI, Stat> kvp3 in StatDictionary)
+        foreach (KeyValuePair<TextMeshProUGUI, Stat> kvp in StatDictionary)
         {
             string statVal = "";
-            statVal += kvp3.Value.GetValue().ToString();
+            statVal += kvp.Value.GetValue().ToString();
 
             // These four stats are chances and are shown as percentages.
-            if(kvp3.Key == kb || kvp3.Key == crit || kvp3.Key == dodge || kvp3.Key == debuffresistance)
+            if(kvp.Key == kb || kvp.Key == crit || kvp.Key == dodge || kvp.Key == debuffresistance)
             {
                 statVal += "%";
             }
 
-            kvp3.Key.SetText(statVal);
+            kvp.Key.SetText(statVal);
 
-            if(kvp3.Value.DoesItHaveModifiers() == 1)
+            if(kvp.Value.DoesItHaveModifiers() == 1)
             {
                 //Might be buff or equipment upgrade
-                kvp3.Key.color = new Color32(0, 255, 0, 255);
+                kvp.Key.color = new Color32(0, 255, 0, 255);
             }
-            else if(kvp3.Value.DoesItHaveModifiers() == -1)
+            else if(kvp.Value.DoesItHaveModifiers() == -1)
             {
-                kvp3.Key.color = new Color32(255, 75, 75, 255);
+                kvp.Key.color = new Color32(255, 75, 75, 255);
             }
             else
             {
-                kvp3.Key.color = new Color32(255, 255, 255, 255);
+                kvp.Key.color = new Color32(255, 255, 255, 255);
             }
         }
 
