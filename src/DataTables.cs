@@ -165,16 +165,16 @@ public class DataTables : MonoBehaviour
             ListOfEquipment.Add(Weapon);
         }
 
-        foreach (Equipment Weapon in ListOfDLCArmor)
+        foreach (Equipment Armor in ListOfDLCArmor)
         {
-            ListOfArmor.Add(Weapon);
-            ListOfEquipment.Add(Weapon);
+            ListOfArmor.Add(Armor);
+            ListOfEquipment.Add(Armor);
         }
 
-        foreach (Equipment Weapon in ListOfDLCAccessories)
+        foreach (Equipment Accessory in ListOfDLCAccessories)
         {
-            ListOfAccessories.Add(Weapon);
-            ListOfEquipment.Add(Weapon);
+            ListOfAccessories.Add(Accessory);
+            ListOfEquipment.Add(Accessory);
         }
 
     }
@@ -586,8 +586,8 @@ public class DataTables : MonoBehaviour
     /// </summary>
     public string GetRandomBeforeBattleTaunt()
     {
-        int randy = Random.Range(0, BeforeBattleTaunts.Count);
-        return LocalizationManager.GetTranslation("TAUNT/TAUNT_" + randy.ToString());
+        int tauntIndex = Random.Range(0, BeforeBattleTaunts.Count);
+        return LocalizationManager.GetTranslation("TAUNT/TAUNT_" + tauntIndex.ToString());
     }
 
     public string GetRandomAfterDeathTaunt()

@@ -63,7 +63,7 @@ public class EventController : MonoBehaviour
 	/// coroutine exits at once and its list is never faded.
 	/// </summary>
 	private bool fadeStarted = false;
-	private bool fade2Started = false;
+	private bool bookFadeStarted = false;
 
 	// On instantiation
 	void Awake()
@@ -2176,16 +2176,16 @@ public class EventController : MonoBehaviour
 	/// </summary>
 	public IEnumerator FadeInEventBook()
 	{
-		if (fade2Started)
+		if (bookFadeStarted)
 			yield break;
-		fade2Started = true;
+		bookFadeStarted = true;
 
 		while (BookCanvas.alpha < 1)
 		{
 			BookCanvas.alpha += Time.deltaTime * 2.0f;
 			yield return null;
 		}
-		fade2Started = false;
+		bookFadeStarted = false;
 
 	}
 

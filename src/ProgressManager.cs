@@ -1356,26 +1356,26 @@ public class ProgressManager : MonoBehaviour
             //Check how many perks the character has
             int howmany = C.HowManyPerks();
 
-            int examine;
+            int perksToAdd;
 
             if (I < 5 + extrapoints) //be a behemoth
             {
 
                 // Clamp keeps the total at four perks or fewer; a character already holding four
                 // gets none.
-                examine = Mathf.Clamp(2, 0, 4 - howmany); //We want to make sure that the character will have 4 slots, so we get the number of slots for perks, and subtract the amount of current skills on the character, then clamp it to not get a negative answer       
+                perksToAdd = Mathf.Clamp(2, 0, 4 - howmany); //We want to make sure that the character will have 4 slots, so we get the number of slots for perks, and subtract the amount of current skills on the character, then clamp it to not get a negative answer       
             }
             else if (I < 15 + extrapoints) //get a perk 
             {
 
-                examine = Mathf.Clamp(1, 0, 4 - howmany); //We want to make sure that the character will have 4 slots, so we get the number of slots for perks, and subtract the amount of current skills on the character, then clamp it to not get a negative answer
+                perksToAdd = Mathf.Clamp(1, 0, 4 - howmany); //We want to make sure that the character will have 4 slots, so we get the number of slots for perks, and subtract the amount of current skills on the character, then clamp it to not get a negative answer
 
             }
             else
             {
-                examine = 0;
+                perksToAdd = 0;
             }
-            for (int i = 0; i < examine; i++)
+            for (int i = 0; i < perksToAdd; i++)
             {
                 PerkUpEnemyCharacter(C, level);
             }
@@ -1415,30 +1415,30 @@ public class ProgressManager : MonoBehaviour
             //Get random intenal number
             int I = UnityEngine.Random.Range(0, 100);
 
-            int examine;
+            int skillsToAdd;
             // Level 0 never rolls three skills. At level 0 the odds are 10% for two, 20% for one
             // and 70% for none.
             if (I < extrapoints) //by having 3 skills
             {
 
-                examine = Mathf.Clamp(3, 0, 4 - C.HowManySkills()); //We want to make sure that the character will have 4 slots, so we get the number of slots for skills, and subtract the amount of current skills on the character, then clamp it to not get a negative answer
+                skillsToAdd = Mathf.Clamp(3, 0, 4 - C.HowManySkills()); //We want to make sure that the character will have 4 slots, so we get the number of slots for skills, and subtract the amount of current skills on the character, then clamp it to not get a negative answer
             }
             else if (I < 10 + extrapoints) //by having 2 skills
             {
 
-                examine = Mathf.Clamp(2, 0, 4 - C.HowManySkills());
+                skillsToAdd = Mathf.Clamp(2, 0, 4 - C.HowManySkills());
             }
             else if (I < 30 + extrapoints) //by having 1 skill
             {
 
-                examine = Mathf.Clamp(1, 0, 4 - C.HowManySkills()); 
+                skillsToAdd = Mathf.Clamp(1, 0, 4 - C.HowManySkills()); 
             }
             else //otherwise have none
             {
-                examine = 0;
+                skillsToAdd = 0;
             }
 
-            for (int i = 0; i < examine; i++)
+            for (int i = 0; i < skillsToAdd; i++)
             {
                 SkillUpEnemyCharacter(C, level);
             }

@@ -1325,8 +1325,8 @@ public class TownManager : MonoBehaviour
         }
         else if (type == 5)
         {
-            Perk debugSkill = DataTables.instance.ListOfPerks[debugcounter];
-            UIManager.instance.ShowPerkTooltip(new Vector3(600, 300, 0), debugSkill);
+            Perk debugPerk = DataTables.instance.ListOfPerks[debugcounter];
+            UIManager.instance.ShowPerkTooltip(new Vector3(600, 300, 0), debugPerk);
         }
         else if (type == 6)
         {
