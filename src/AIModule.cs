@@ -223,14 +223,14 @@ public class AIModule : MonoBehaviour
             }
 
             // Negated keys mean the highest-priority skill is tried first.
-            foreach (Skill SkillPriority in SkillPriorityList.Values)
+            foreach (Skill CandidateSkill in SkillPriorityList.Values)
             {
-                if (Unit.ThisCharacter.CurrentMP >= SkillPriority.ManaCost && !Unit.Cooldowns.ContainsKey(SkillPriority) && Amnesia == false)
+                if (Unit.ThisCharacter.CurrentMP >= CandidateSkill.ManaCost && !Unit.Cooldowns.ContainsKey(CandidateSkill) && Amnesia == false)
                 {
                     List<GameObject> Targets = new List<GameObject>();
                     List<GameObject> PotentialTargets = SkillController.instance.CheckSurroundingTiles(
-                        SkillPriority.Range, SkillPriority.SkillTargets,
-                        SkillPriority.SkillType, true);
+                        CandidateSkill.Range, CandidateSkill.SkillTargets,
+                        CandidateSkill.SkillType, true);
 
                     if (PotentialTargets.Contains(CurrentTarget))
                     {
@@ -239,26 +239,26 @@ public class AIModule : MonoBehaviour
 
                     if (AvailableTargets.Count > 0)
                     {
-                        SkillController.instance.UseSkill(SkillPriority, CurrentTarget, this.gameObject);
+                        SkillController.instance.UseSkill(CandidateSkill, CurrentTarget, this.gameObject);
                         AIOperating.Remove(1);
                         return;
                     }
 
                     // Self-target skills fire only 30% of the time. Buff-all and debuff-all kinds
                     // also need at least 3 in the matching HowManyAlive count.
-                    if (SkillPriority.SkillTargets == SkillTargets.Self)
+                    if (CandidateSkill.SkillTargets == SkillTargets.Self)
                     {
                         if (Random.Range(0, 100) < 30)
                         {
-                            if ((SkillPriority.SkillType != SkillType.BuffAll &&
-                                 SkillPriority.SkillType != SkillType.RandomBuffAll) ||
+                            if ((CandidateSkill.SkillType != SkillType.BuffAll &&
+                                 CandidateSkill.SkillType != SkillType.RandomBuffAll) ||
                                 BattleProcessor.instance.HowManyAlive(false) >= 3)
                             {
-                                if ((SkillPriority.SkillType != SkillType.DebuffAll &&
-                                     SkillPriority.SkillType != SkillType.RandomDebuffAll) ||
+                                if ((CandidateSkill.SkillType != SkillType.DebuffAll &&
+                                     CandidateSkill.SkillType != SkillType.RandomDebuffAll) ||
                                     BattleProcessor.instance.HowManyAlive(true) >= 3)
                                 {
-                                    SkillController.instance.UseSkill(SkillPriority, this.gameObject, this.gameObject);
+                                    SkillController.instance.UseSkill(CandidateSkill, this.gameObject, this.gameObject);
                                     AIOperating.Remove(1);
                                     return;
                                 }
@@ -509,7 +509,7 @@ public class AIModule : MonoBehaviour
         }
     }
 
-    public void CheckSurroundingTilesForSpecificEnemy(int Range, GameObject Unit)
+    public void CheckSurroundingTilesForSpecificEnemy(int Range, GameObject TargetUnit)
     {
         Vector3 Pos = base.transform.position;
         // The loop includes offset 0,0, which is this unit's own tile.
@@ -518,8 +518,8 @@ public class AIModule : MonoBehaviour
             for (int y = 0 - Range; y <= Range; y++)
             {
                 GameObject TargetCharacter =
-                    BattleProcessor.instance.IsTileOccupied((Pos) + new Vector3((float)x, (float)y, 0f));
-                if (TargetCharacter == Unit)
+                    BattleProcessor.instance.IsTileOccupied((Pos) + new Vector3(x, y, 0f));
+                if (TargetCharacter == TargetUnit)
                 {
                     AvailableTargets.Add(TargetCharacter);
                 }

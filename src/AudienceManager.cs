@@ -54,24 +54,24 @@ public class AudienceManager : MonoBehaviour
                     if (UnityEngine.Random.Range(0, 100) < percentage)
                     {
                         // Returns 0 to 4, one value for each of the five prefabs.
-                        int numbergen = UnityEngine.Random.Range(0, 5);
-                        if (numbergen == 0) 
+                        int prefabIndex = UnityEngine.Random.Range(0, 5);
+                        if (prefabIndex == 0) 
                         {
                             NewSpectator = Instantiate(SpectatorPrefab, startingposition, Quaternion.identity);
                         }
-                        else if (numbergen == 1)
+                        else if (prefabIndex == 1)
                         {
                             NewSpectator = Instantiate(SpectatorPrefab2, startingposition, Quaternion.identity);
                         }
-                        else if (numbergen == 2)
+                        else if (prefabIndex == 2)
                         {
                             NewSpectator = Instantiate(SpectatorPrefab3, startingposition, Quaternion.identity);
                         }
-                        else if (numbergen == 3)
+                        else if (prefabIndex == 3)
                         {
                             NewSpectator = Instantiate(SpectatorPrefab4, startingposition, Quaternion.identity);
                         }
-                        else if (numbergen == 4)
+                        else if (prefabIndex == 4)
                         {
                             NewSpectator = Instantiate(SpectatorPrefab5, startingposition, Quaternion.identity);
                         }

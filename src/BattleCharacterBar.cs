@@ -84,10 +84,10 @@ public class BattleCharacterBar : MonoBehaviour
 
     public void AddBuffIcon(Buff buff)
     {
-        GameObject tmp = Instantiate(BuffPrefab);
-        tmp.transform.SetParent(BuffPanel, false);
-        tmp.GetComponent<BuffSlot>().ContainsBuff = buff;
-        tmp.GetComponent<Image>().sprite = buff.Icon;
+        GameObject icon = Instantiate(BuffPrefab);
+        icon.transform.SetParent(BuffPanel, false);
+        icon.GetComponent<BuffSlot>().ContainsBuff = buff;
+        icon.GetComponent<Image>().sprite = buff.Icon;
     }
 
     public void RecheckBuffs()

@@ -42,8 +42,8 @@ public class FloatingCombatText : MonoBehaviour
 	{
 
 		// The entry goes back to the end of the queue, so once all are shown the oldest is reused.
-		FloatingTextEntry selectfirst = textPool.Dequeue();
-		textPool.Enqueue(selectfirst);
+		FloatingTextEntry entry = textPool.Dequeue();
+		textPool.Enqueue(entry);
 
 		string color = "";
 		if (category == "damage")
@@ -55,13 +55,13 @@ public class FloatingCombatText : MonoBehaviour
 			color = "FFFFFF";
 		}
 
-		selectfirst.SetText(text, color);
+		entry.SetText(text, color);
 
 		// The text is raised one world unit above the position, then mapped onto the tooltip
 		// canvas.
-		selectfirst.transform.localPosition = GetUnitPositionOnCanvas(position + Vector3.up);
+		entry.transform.localPosition = GetUnitPositionOnCanvas(position + Vector3.up);
 
-		StartCoroutine(selectfirst.ShowText(1f));
+		StartCoroutine(entry.ShowText(1f));
 
 	}
 	

@@ -90,33 +90,33 @@ public class GlobalVariables : MonoBehaviour {
 	/// </summary>
 	public int CountChallenges()
 	{
-		int p = 0;
+		int count = 0;
 
 		if (ChallengeDeadIsDead)
-			p++;
+			count++;
 
 		if (ChallengeNeedyEmperor)
-			p++;
+			count++;
 
 		if (ChallengeNoDeaths)
-			p++;
+			count++;
 
 		if (ChallengeNoLosses)
-			p++;
+			count++;
 
 		if (ChallengeLongTournament)
-			p++;
+			count++;
 
 		if (ChallengeBurlyEnemies)
-			p++;
+			count++;
 
 		if (ChallengeRandomSkills)
-			p++;
+			count++;
 
 		if (ChallengeSmallTeam)
-			p++;
+			count++;
 
-		return p;
+		return count;
 	}
 
 	/// <summary>
@@ -127,16 +127,16 @@ public class GlobalVariables : MonoBehaviour {
 	{
 		string challengedesc = "";
 
-		int p = 0;
+		int lineCount = 0;
 
 		if (ChallengeDeadIsDead)
 		{
 			// A newline goes before every line but the first, so the text has no trailing newline.
-			if (p > 0)
+			if (lineCount > 0)
             {
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -145,15 +145,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge1desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeNeedyEmperor)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -162,15 +162,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge2desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeBurlyEnemies)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -179,15 +179,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge3desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeLongTournament)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -196,15 +196,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge4desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeRandomSkills)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -213,15 +213,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge5desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeSmallTeam)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -230,15 +230,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge6desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeNoDeaths)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -247,15 +247,15 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge7desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 		if (ChallengeNoLosses)
 		{
-			if (p > 0)
+			if (lineCount > 0)
 			{
 				challengedesc = challengedesc + "\n";
 			}
-			if (p % 2 == 0)
+			if (lineCount % 2 == 0)
 			{
 				challengedesc = challengedesc + "<color=#FF6D60>";
 			}
@@ -264,7 +264,7 @@ public class GlobalVariables : MonoBehaviour {
 				challengedesc = challengedesc + "<color=#FFA299>";
 			}
 			challengedesc = challengedesc + LocalizationManager.GetTranslation("TOOLTIP/TOOLTIP_challenge8desc") + "</color>";
-			p++;
+			lineCount++;
 		}
 
 		return challengedesc;

@@ -129,13 +129,13 @@ public class InventoryManager : MonoBehaviour
 
 	public int GetInventorySize()
 	{
-		int p = 0;
+		int count = 0;
 
 		foreach (Item slot in InventoryList)
             if (slot != null)
-				p++;
+				count++;
 		
-		return p;
+		return count;
 	}
 
 	public bool IsThisInInventory(Item Item)

@@ -105,15 +105,15 @@ public class RewardButton : MonoBehaviour, ITooltippable, IPointerEnterHandler, 
         // The roll falls in the range 0 to 99. The top rewardCharacterChance values pick a
         // character, the next equipment, then an item, and the rest give gold. A pick that needs
         // room with none free falls through to the next branch.
-        int rewardBonus = Random.Range(0, 100);
-        if(rewardBonus >= (100 - GlobalVariables.instance.rewardCharacterChance) && RosterManager.instance.IsThereRoom())
+        int rewardRoll = Random.Range(0, 100);
+        if(rewardRoll >= (100 - GlobalVariables.instance.rewardCharacterChance) && RosterManager.instance.IsThereRoom())
         {
             rewardType = RewardType.Character;
             RewardCharacter = Instantiate(DataTables.instance.GetRandomCharacter());
             RewardCharacter.Initialize(presetrarity, false, rarityBonus / 2, 5);
             RewardSlot.GetComponent<Image>().sprite = RewardCharacter.Sprite;
         }
-        else if (rewardBonus >= (100 - GlobalVariables.instance.rewardCharacterChance - GlobalVariables.instance.rewardEquipmentChance) && InventoryManager.instance.IsThereRoom(1))
+        else if (rewardRoll >= (100 - GlobalVariables.instance.rewardCharacterChance - GlobalVariables.instance.rewardEquipmentChance) && InventoryManager.instance.IsThereRoom(1))
         {
             rewardType = RewardType.Equipment;
             RewardEquipment = Instantiate(DataTables.instance.GetRandomEquipment());
@@ -121,7 +121,7 @@ public class RewardButton : MonoBehaviour, ITooltippable, IPointerEnterHandler, 
             RewardSlot.GetComponent<Image>().sprite = RewardEquipment.icon;
             GetComponent<GlowEffect>().InitializeGlow(RewardEquipment.itemRarity);
         }
-        else if (rewardBonus >= (100 - GlobalVariables.instance.rewardCharacterChance - GlobalVariables.instance.rewardEquipmentChance - GlobalVariables.instance.rewardItemChance) && InventoryManager.instance.IsThereRoom(1))
+        else if (rewardRoll >= (100 - GlobalVariables.instance.rewardCharacterChance - GlobalVariables.instance.rewardEquipmentChance - GlobalVariables.instance.rewardItemChance) && InventoryManager.instance.IsThereRoom(1))
         {
             if (presetrarity > 0)
             {

@@ -96,13 +96,12 @@ public class SkillButton : MonoBehaviour, ITooltippable, IPointerEnterHandler, I
       else if (DamageType != "none" && skill.ExtraDamage < 0){
         // A negative bonus such as -5 becomes " - 5", so the text reads like "Magic - 5". A
         // positive one reads like "Magic + 3".
-        string text1 = skill.ExtraDamage.ToString().Replace("-", " - ");
-        SkillDMGString += text1;
+        SkillDMGString += skill.ExtraDamage.ToString().Replace("-", " - ");
       }
 
       SkillDMGString += "</color>";
-      string buttontext = skill.GetBuffText();
-      UIManager.instance.ShowSkillTooltip(transform.position, skill.name, skill.Description, SkillDMGString, skill.Range, skill.MaxCooldown, skill.ManaCost, buttontext, DamageType);
+      string buffsText = skill.GetBuffText();
+      UIManager.instance.ShowSkillTooltip(transform.position, skill.name, skill.Description, SkillDMGString, skill.Range, skill.MaxCooldown, skill.ManaCost, buffsText, DamageType);
       MouseOverThis = true;
     }
   }

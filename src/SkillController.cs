@@ -406,11 +406,11 @@ public class SkillController : MonoBehaviour {
             skilltype == SkillType.RangedStraigthScaling ||
             skilltype == SkillType.KnockbackStraigthRangedScaling) {
             List<GameObject> DiagonalTargets = new List<GameObject>();
-            foreach (GameObject GameObject in AllTargets) {
+            foreach (GameObject Candidate in AllTargets) {
                 // A unit that differs from the caster on both axes is diagonal and can never be
                 // hit by a straight-line skill.
-                if (GameObject.transform.position.x != Position.x && GameObject.transform.position.y != Position.y) {
-                    DiagonalTargets.Add(GameObject);
+                if (Candidate.transform.position.x != Position.x && Candidate.transform.position.y != Position.y) {
+                    DiagonalTargets.Add(Candidate);
                 }
             }
             foreach (GameObject DiagonalTarget in DiagonalTargets) {
@@ -420,40 +420,40 @@ public class SkillController : MonoBehaviour {
 
             // Sentinels larger than any range the rings cover (0 to 5), so the first unit found in
             // a direction always becomes the nearest.
-            float xA = 99;
-            float xA2 = -99;
-            float yA = 99;
-            float yA2 = -99;
+            float ClosestRightX = 99;
+            float ClosestLeftX = -99;
+            float ClosestUpY = 99;
+            float ClosestDownY = -99;
             GameObject GameObjectUp = null;
             GameObject GameObjectDown = null;
             GameObject GameObjectLeft = null;
             GameObject GameObjectRight = null;
-            foreach (GameObject GameObject in AllTargets) {
-                if (GameObject.transform.position.x != Position.x) {
-                    float ChangeInX = GameObject.transform.position.x - Position.x;
+            foreach (GameObject Candidate in AllTargets) {
+                if (Candidate.transform.position.x != Position.x) {
+                    float ChangeInX = Candidate.transform.position.x - Position.x;
                     if (ChangeInX > 0) {
-                        if (ChangeInX < xA) {
-                            GameObjectRight = GameObject;
-                            xA = ChangeInX;
+                        if (ChangeInX < ClosestRightX) {
+                            GameObjectRight = Candidate;
+                            ClosestRightX = ChangeInX;
                         }
                     } else if (ChangeInX < 0) {
-                        if (ChangeInX > xA2) {
-                            GameObjectLeft = GameObject;
-                            xA2 = ChangeInX;
+                        if (ChangeInX > ClosestLeftX) {
+                            GameObjectLeft = Candidate;
+                            ClosestLeftX = ChangeInX;
                         }
                     }
                 } else {
-                    if (GameObject.transform.position.y != Position.y) {
-                        float ChangeInY = GameObject.transform.position.y - Position.y;
+                    if (Candidate.transform.position.y != Position.y) {
+                        float ChangeInY = Candidate.transform.position.y - Position.y;
                         if (ChangeInY > 0) {
-                            if (ChangeInY < yA) {
-                                GameObjectUp = GameObject;
-                                yA = ChangeInY;
+                            if (ChangeInY < ClosestUpY) {
+                                GameObjectUp = Candidate;
+                                ClosestUpY = ChangeInY;
                             }
                         } else if (ChangeInY < 0) {
-                            if (ChangeInY > yA2) {
-                                GameObjectDown = GameObject;
-                                yA2 = ChangeInY;
+                            if (ChangeInY > ClosestDownY) {
+                                GameObjectDown = Candidate;
+                                ClosestDownY = ChangeInY;
                             }
                         }
                     }
@@ -462,9 +462,9 @@ public class SkillController : MonoBehaviour {
 
             // DiagonalTargets is reused here as the removal list: every unit that is not the
             // nearest in its direction is dropped.
-            foreach (GameObject GameObject in AllTargets) {
-                if (GameObject != GameObjectRight && GameObject != GameObjectLeft && GameObject != GameObjectUp && GameObject != GameObjectDown) {
-                    DiagonalTargets.Add(GameObject);
+            foreach (GameObject Candidate in AllTargets) {
+                if (Candidate != GameObjectRight && Candidate != GameObjectLeft && Candidate != GameObjectUp && Candidate != GameObjectDown) {
+                    DiagonalTargets.Add(Candidate);
                 }
             }
 

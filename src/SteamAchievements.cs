@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Stand-in for the Steam achievements service, which is a platform service and is not rebuilt.
+/// Stand-in for the Steam achievements service, which is a platform service.
 /// It only records each achievement id it is given and logs it the first time.
 /// </summary>
 public class SteamAchievements : MonoBehaviour
