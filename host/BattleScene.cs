@@ -213,12 +213,12 @@ static class BattleScene
     static GameObject SkillSlotPrefab()
     {
         GameObject go = SceneKit.Prefab("SkillSlot");
-        Button click = SceneKit.Add<Button>("Button", go.transform);
-        Transform button = click.transform;
-        SkillButton skill = button.gameObject.AddComponent<SkillButton>();
-        click.onClick.AddListener(skill.SkillButtonClicked);
-        skill.SkillImage = SceneKit.Add<Image>("SkillPicture", SceneKit.Obj("Mask", button).transform);
-        skill.CooldownTimer = SceneKit.Add<TextMeshProUGUI>("CooldownTimer", button, false);
+        Button button = SceneKit.Add<Button>("Button", go.transform);
+        Transform buttonTransform = button.transform;
+        SkillButton skill = buttonTransform.gameObject.AddComponent<SkillButton>();
+        button.onClick.AddListener(skill.SkillButtonClicked);
+        skill.SkillImage = SceneKit.Add<Image>("SkillPicture", SceneKit.Obj("Mask", buttonTransform).transform);
+        skill.CooldownTimer = SceneKit.Add<TextMeshProUGUI>("CooldownTimer", buttonTransform, false);
         return go;
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The battle jobs, played through the host: main menu -> town -> StartFight (seed 1).
+// What the battle does, played through the host: main menu -> town -> StartFight (seed 1).
 public class BattleTests
 {
     // A new game; the first recruit joins the team; setup(hero, enemy) acts on the town's state

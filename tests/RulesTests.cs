@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The rules the game's own classes carry, each through the first-commit code that
+// The rules the game's own classes carry, each through the game code that
 // uses it, played through the host from the main menu (seed 1).
 public class RulesTests
 {

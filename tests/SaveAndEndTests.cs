@@ -77,7 +77,7 @@ public class SaveAndEndTests
             "roster " + Names(RosterManager.instance.Roster),
             "inventory " + Names(InventoryManager.instance.InventoryList),
             "shop " + Names(Town.ShopList),
-            "recruits " + Names(Town.RecruitableList.Select(c => (UnityEngine.Object)c)) + " " + string.Join(" ", Town.RecruitableList.Select(c => c.GetShopValue())),
+            "recruits " + Names(Town.RecruitableList) + " " + string.Join(" ", Town.RecruitableList.Select(c => c.GetShopValue())),
             "settings " + g.ChosenGameDifficulty + " glory " + g.GloryLevel + " endless " + g.EndlessModeActivated + " challenges " + g.CountChallenges(),
         };
         List<List<Equipment>> gear = EquipmentManager.instance.ListOfHeroEquipLists;

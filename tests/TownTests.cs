@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-// The town jobs, played through the host from the main menu (seed 1).
+// What the town does, played through the host from the main menu (seed 1).
 public class TownTests
 {
     static ShopSlot ShopSlotWith(System.Func<Item, bool> match)

@@ -50,10 +50,10 @@ namespace StandIn
             map[g] = clone;
             foreach (Component c in g.components)
             {
-                Component cc = c is Transform ? clone.transform : (Component)Activator.CreateInstance(c.GetType(), true);
-                if (!(c is Transform)) clone.Attach(cc);
-                map[c] = cc;
-                pairs.Add((c, cc));
+                Component copy = c is Transform ? clone.transform : (Component)Activator.CreateInstance(c.GetType(), true);
+                if (!(c is Transform)) clone.Attach(copy);
+                map[c] = copy;
+                pairs.Add((c, copy));
             }
             if (parent != null)
             {

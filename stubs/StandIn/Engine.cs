@@ -501,15 +501,15 @@ namespace StandIn
                     }
                     continue;
                 }
-                object y = top.Current;
-                if (y is IEnumerator nested)
+                object yielded = top.Current;
+                if (yielded is IEnumerator nested)
                 {
                     c.stack.Push(nested);
                     continue;
                 }
                 c.lastFrame = Frame;
-                c.until = y is WaitForSeconds w ? Time + w.seconds : 0;
-                c.waitFor = y as UnityEngine.Coroutine;
+                c.until = yielded is WaitForSeconds w ? Time + w.seconds : 0;
+                c.waitFor = yielded as UnityEngine.Coroutine;
                 return;
             }
         }
