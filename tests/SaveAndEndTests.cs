@@ -119,12 +119,7 @@ public class SaveAndEndTests
         host = new GameHost(1, dir);
         host.Start();
         Assert.True(MainMenuScript.instance.ContinueGameButton.GetComponent<Button>().interactable);
-        host.Do("click ContinueGameButton");
-        host.Do("wait 3");
-        Assert.Equal("Town", Engine.ActiveScene);
-        Assert.False(SaveManager.instance.LoadActive);
-        Assert.Equal(0f, SaveManager.instance.LoadScreen.alpha);
-        Assert.False(SaveManager.instance.LoadScreen.blocksRaycasts);
+        ContinueToTown(host);
         Assert.Equal(saved, RunState());
         Assert.Equal(screen, host.Do("screen"));
         // The hero's skill is the game's own again, so the book teaching it is refused.
@@ -156,6 +151,12 @@ public class SaveAndEndTests
 
         host = new GameHost(1, dir);
         host.Start();
+        ContinueToTown(host);
+    }
+
+    // Continue from the main menu: the town is loaded and the load screen is lifted.
+    static void ContinueToTown(GameHost host)
+    {
         host.Do("click ContinueGameButton");
         host.Do("wait 3");
         Assert.Equal("Town", Engine.ActiveScene);
